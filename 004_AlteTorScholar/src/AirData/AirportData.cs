@@ -1,0 +1,59 @@
+using System;
+using AlteTor.Scholar.FXRate;
+using System.Runtime.InteropServices;
+using System.Windows.Forms;
+using HtmlAgilityPack;
+
+
+namespace AlteTor.Scholar.AirData
+{
+    [Guid("7182D7C7-5E06-4FD2-9C24-C52CEB2F6F99")]
+    [ClassInterface(ClassInterfaceType.None)]
+    [ComDefaultInterface(typeof(IAirportData))]
+    [ProgId("ScholarServices.AirportData")]
+    public class AirportData : IAirportData
+    {
+
+        #region IAirportData Members
+
+        public string readbyIcao(string FirstLetter)
+        {
+            string url = string.Format("http://www.azworldairports.com/indexes/p-alic{0}.cfm",
+             FirstLetter);
+
+
+            HtmlDocument i_html = webUtilities.getGetResponsePage(url);
+            HtmlNode table = i_html.GetElementbyId("page").SelectSingleNode("table");
+
+            string xmlText = string.Empty;
+
+            int index = 0;
+            foreach (HtmlNode child in table.SelectNodes("//tr[td]"))
+                xmlText += extractRowResults(child, 1, index++);
+            xmlText = t("Airlines", xmlText);
+
+            return xmlText;
+        }
+
+        protected string extractRowResults(HtmlNode ochild, int page, int index)
+        {
+            string oicao = ochild.ChildNodes[0].InnerText.Trim();
+            string oiata = ochild.ChildNodes[1].InnerText.Trim();
+            string aname = HtmlEntity.DeEntitize(ochild.ChildNodes[2].InnerText).Trim();
+            string nname = HtmlEntity.DeEntitize(ochild.ChildNodes[3].InnerText).Trim();
+            string apcountry = HtmlEntity.DeEntitize(ochild.ChildNodes[4].InnerText).Trim();
+
+            return t("A", string.Format("<Ix>{5}.{6}</Ix><icao>{0}</icao><iata>{1}</iata><awb>{2}</awb><n>{3}</n><c>{4}</c>",
+                oicao, oiata, aname, nname, apcountry, page, index));
+        }
+        protected string t(string tag, string value)
+        {
+            if (value.Length > 0)
+                return "<" + tag + ">" + value + "</" + tag + ">";
+
+            return "<" + tag + "/>";
+
+        }
+        #endregion
+    }
+}
