@@ -184,9 +184,9 @@ namespace AlteTor.Common
         {
             if (IsBof)
             {
-                // An empty recordset is already at EOF, so the first MoveNext returns false
+                // An empty recordset is at both BOF and EOF, so the first MoveNext returns false
                 // without calling MoveFirst.
-                if (Recordset.EOF)
+                if (Recordset.BOF && Recordset.EOF)
                     return false;
                 IsBof = false;
                 // MoveFirst restarts from the first record even when an earlier pass left the

@@ -7,6 +7,23 @@ using HtmlAgilityPack;
 
 namespace AlteTor.Scholar.AirData
 {
+    [ComVisible(true)]
+    [Guid("5B9AEC17-62DA-4481-B719-21186033494A")]
+    [InterfaceType(ComInterfaceType.InterfaceIsDual)]
+    public interface IAirlineData
+    {
+        string readbyIcao(string FirstLetter);
+        string readbyIata(string FirstLetter);
+    }
+
+    [ComVisible(true)]
+    [Guid("2FD97724-E623-4EB1-B2A6-C28EF715CDAE")]
+    [InterfaceType(ComInterfaceType.InterfaceIsDual)]
+    public interface IAirportData
+    {
+        string readbyIcao(string FirstLetter);
+    }
+
     [Guid("7182D7C7-5E06-4FD2-9C24-C52CEB2F6F99")]
     [ClassInterface(ClassInterfaceType.None)]
     [ComDefaultInterface(typeof(IAirportData))]

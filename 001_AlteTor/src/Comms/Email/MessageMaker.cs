@@ -12,7 +12,7 @@ namespace AlteTor.Comms.Email {
     [ComVisible(true)]
     [ClassInterface(ClassInterfaceType.None)]
     [ComDefaultInterface(typeof(IMessageMaker))]
-    [ComSourceInterfaces(typeof(AlteTor.Comms.IMessageMakerEvents))]
+    [ComSourceInterfaces(typeof(AlteTor.Comms.Email.IMessageMakerEvents))]
     [ProgId("Altetor.MessageMaker")]
     public class MessageMaker : IMessageMaker {
 

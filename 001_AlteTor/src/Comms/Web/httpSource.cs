@@ -12,9 +12,6 @@ namespace AlteTor.Comms.Web {
 
 
     // the component provides two events, by which the host can obtain Credentials if they are missing
-    public delegate void CredentialsRequiredEventHandler(httpSource sender, out bool RetryFlag);
-    public delegate void ProxyCredentialsRequiredEventHandler(httpSource sender, out bool RetryFlag);
-    public delegate void StatusChangeEventHandler(httpSource sender, String status);
 
     public class httpSource {
 

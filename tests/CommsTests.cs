@@ -1,0 +1,80 @@
+using System.Data;
+using ADODB;
+using AlteTor.Common;
+using AlteTor.Comms;
+using Xunit;
+
+namespace AlteTor.Tests
+{
+    public class CommsTests
+    {
+        internal static Recordset People()
+        {
+            var t = new DataTable();
+            t.Columns.Add("Name");
+            t.Columns.Add("Phone");
+            t.Rows.Add("Ann", "0412 345 678");
+            t.Rows.Add("Bob", "+61 400 000 001");
+            return new Recordset(t);
+        }
+
+        [Fact]
+        public void Template_ResolvesPercentTokensFromTheCurrentRecord()
+        {
+            var template = new StandardMessageTemplate { To = "%Phone%", Subject = "Hi %Name%", Body = "Dear %Name%, call %Phone%." };
+            var ds = DocumentDataSource.getDocumentDataSource(People());
+            ds.Reset();
+            ds.MoveNext();
+            ds.MoveNext();
+            StandardMessage m = template.ResolveTokens(ds);
+            Assert.Equal("Dear Bob, call +61 400 000 001.", m.Body);
+            Assert.Equal("Hi Bob", m.Subject);
+            Assert.Equal("+61 400 000 001", m.To);
+        }
+
+        [Fact]
+        public void Template_ReportsAMissingFieldInTheBody()
+        {
+            var template = new StandardMessageTemplate { Body = "%Nope%" };
+            var ds = DocumentDataSource.getDocumentDataSource(People());
+            ds.MoveNext();
+            Assert.Contains("Here I am", template.ResolveTokens(ds).Body);
+        }
+
+        [Theory]
+        [InlineData("0412 345 678", "AU", "61412345678")]
+        [InlineData("+44 (20) 7946-0000", "AU", "442079460000")]
+        [InlineData("61412345678", "AU", "61412345678")]
+        [InlineData("06 123 4567", "AT", "4361234567")]
+        public void CleanPhoneNumber_AddsTheCountryPrefix(string raw, string country, string expected)
+        {
+            Assert.Equal(expected, new StandardMessage().CleanPhoneNumber(raw, country));
+        }
+
+        [Fact]
+        public void RecordsetSource_ReadsEveryRecordOnEachPass()
+        {
+            var ds = new AlteTor.COMProxy.Common.ComFactory().getDocumentDataSource(People());
+            for (int pass = 0; pass < 2; pass++)
+            {
+                var names = new System.Collections.Generic.List<object>();
+                ds.Reset();
+                while (ds.MoveNext())
+                    names.Add(ds.getValue("Name") + "/" + ds.getValue(2));
+                Assert.Equal(new object[] { "Ann/0412 345 678", "Bob/+61 400 000 001" }, names);
+            }
+            Assert.Equal(2, ds.Count);
+        }
+
+        [Fact]
+        public void EmptyRecordsetSource_HasNoRecords()
+        {
+            var t = new DataTable();
+            t.Columns.Add("Name");
+            var ds = DocumentDataSource.getDocumentDataSource(new Recordset(t));
+            ds.Reset();
+            Assert.False(ds.MoveNext());
+            Assert.Null(DocumentDataSource.getDocumentDataSource("not a recordset"));
+        }
+    }
+}
