@@ -76,5 +76,33 @@ namespace AlteTor.Tests
             Assert.False(ds.MoveNext());
             Assert.Null(DocumentDataSource.getDocumentDataSource("not a recordset"));
         }
+
+        [Fact]
+        public void Template_HandsOnTheAttachmentsItsMaskFinds()
+        {
+            string dir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), System.Guid.NewGuid().ToString());
+            System.IO.Directory.CreateDirectory(System.IO.Path.Combine(dir, "docs"));
+            foreach (var f in new[] { "a.pdf", "b.doc", "docs/c.txt" })
+                System.IO.File.WriteAllText(System.IO.Path.Combine(dir, f), f);
+            var template = new StandardMessageTemplate { Body = "x", BaseFolder = dir, AttachmentMask = "*.pdf;docs\\*.txt" };
+            var ds = DocumentDataSource.getDocumentDataSource(People());
+            ds.MoveNext();
+            var names = System.Linq.Enumerable.Select(template.ResolveTokens(ds).Attachments, System.IO.Path.GetFileName);
+            Assert.Equal(new[] { "a.pdf", "c.txt" }, System.Linq.Enumerable.OrderBy(names, n => n));
+            System.IO.Directory.Delete(dir, true);
+        }
+
+        [Fact]
+        public void XsltTemplate_TransformsAnXmlDataSource()
+        {
+            string xsl(string body) => "<xsl:stylesheet version=\"1.0\" xmlns:xsl=\"http://www.w3.org/1999/XSL/Transform\"><xsl:output method=\"text\"/><xsl:template match=\"/\">" + body + "</xsl:template></xsl:stylesheet>";
+            var template = new StandardMessageTemplate { TemplateFormat = 1, To = xsl("<xsl:value-of select=\"//p[1]/@phone\"/>"),
+                Subject = xsl("Hello"), Body = xsl("<xsl:for-each select=\"//p\"><xsl:value-of select=\"@name\"/>;</xsl:for-each>") };
+            var xml = new System.Xml.XmlDocument();
+            xml.LoadXml("<people><p name=\"Ann\" phone=\"0412\"/><p name=\"Bob\" phone=\"0413\"/></people>");
+            StandardMessage m = ((IStandardMessageTemplate)template).Resolve(DocumentDataSource.getDocumentDataSource(xml));
+            Assert.Equal("Ann;Bob;", m.Body);
+            Assert.Equal("0412", m.To);
+        }
     }
 }

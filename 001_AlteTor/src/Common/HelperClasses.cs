@@ -1,7 +1,8 @@
 /*
  * Adapts data handed in by COM callers into a shared record-by-record reader, and adds small
  * string, stream and colour extensions. getDocumentDataSource looks at the incoming object and
- * wraps an ADODB Recordset in ADODocumentDataSource. It returns null for anything else. Callers
+ * wraps an ADODB Recordset in ADODocumentDataSource and an XmlDocument in XMLDocumentDataSource.
+ * It returns null for anything else. Callers
  * walk a source with Reset and then MoveNext, and read fields by name or by position between
  * moves. The base class keeps its position in CurrentIndex, while each subclass keeps its own
  * cursor state. The extension class does not depend on the data sources.
@@ -44,6 +45,8 @@ namespace AlteTor.Common
       {
           if (o is Recordset)
               return new ADODocumentDataSource((Recordset)o);
+          if (o is XmlDocument)
+              return new XMLDocumentDataSource((XmlDocument)o);
           // out of necessity, test for the string name representing a RecordSet
           // because after passing through C# and VB.NET, a RecordSet object is no longer considered a recordset
           // but has become an object...
@@ -204,7 +207,7 @@ namespace AlteTor.Common
     }
 
     /// <summary>
-    /// Internal to this assembly, and getDocumentDataSource never creates one.
+    /// Internal to this assembly; getDocumentDataSource creates one for an XmlDocument.
     /// </summary>
     class XMLDocumentDataSource : DocumentDataSource
     {
@@ -220,7 +223,7 @@ namespace AlteTor.Common
             Xml = xml;
         }
 
-        XmlDocument Xml { get; set; }
+        internal XmlDocument Xml { get; set; }
         /// <summary>
         /// Zero-based index into the document element's child nodes. Reset sets it to 0 and
         /// MoveNext adds one.

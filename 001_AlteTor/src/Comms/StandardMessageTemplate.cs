@@ -41,6 +41,7 @@ namespace AlteTor.Comms {
                 rtn.Body = st.ReplaceTokens(Body);
                 rtn.Subject = st.ReplaceTokens(Subject);
                 rtn.To = st.ReplaceTokens(To);
+                rtn.Attachments = AttachmentFiles(BaseFolder, AttachmentMask, ds);
                 
             } catch (Exception x) {
                 rtn.Body = rtn.Body + "\n" +  x.Message;

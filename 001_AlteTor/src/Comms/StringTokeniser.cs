@@ -74,7 +74,7 @@ namespace AlteTor.Comms {
 
         public  XmlDocument SourceData { 
             get {
-                return TokenSet as XmlDocument; 
+                return TokenSet as XmlDocument ?? (TokenSet as XMLDocumentDataSource)?.Xml; 
             }
             set { TokenSet = value; }
         }
