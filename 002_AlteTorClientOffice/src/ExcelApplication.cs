@@ -85,7 +85,7 @@ namespace AlteTor.Client.Office
                             oxl_.Quit();
                             kill();
                         }
-                        Marshal.ReleaseComObject(oxl_);
+                        if (Marshal.IsComObject(oxl_)) Marshal.ReleaseComObject(oxl_);
                     }
                     finally
                     {

@@ -17,8 +17,8 @@ namespace AlteTor.Client.Office
             ConnectionInfos = new WorkbookConnectionInfos();
         }
 
-        public string NewServer { get; set; }
-        public string NewDatabase { get; set; }
+        public string NewServer { get; set; } = string.Empty;
+        public string NewDatabase { get; set; } = string.Empty;
         public WorkbookConnectionInfos ConnectionInfos { get; set; }
 
         private int selectedIndex = -1;

@@ -50,7 +50,7 @@ namespace AlteTor.Client.Office
         public void Close()
         {
             Workbook.Close(true);
-            Marshal.ReleaseComObject(owk_);
+            if (Marshal.IsComObject(owk_)) Marshal.ReleaseComObject(owk_);
             owk_ = null;
         }
         public WorkbookConnectionInfos WorkbookConnectionInfos()
@@ -153,7 +153,7 @@ namespace AlteTor.Client.Office
                 {
                     try
                     {
-                        Marshal.ReleaseComObject(owk_);
+                        if (Marshal.IsComObject(owk_)) Marshal.ReleaseComObject(owk_);
                     }
                     finally
                     {

@@ -46,7 +46,7 @@ namespace AlteTor.Client.Office
                     renderFormats.Add("Rich Text");
                     renderFormats.Add("Text");
                     renderFormats.Add("HTML");
-                    renderFormats.Add("Unicode");
+                    renderFormats.Add("Unicode Text");
                 }
                 return renderFormats;
             }

@@ -21,7 +21,7 @@ namespace AlteTor.Client.Office.Comms
         public bool Display(AlteTor.Comms.IStandardMessage msg)
         {
             StandardMessageViewModel context = new StandardMessageViewModel(msg);
-            Client.Office.StandardMessageView w = new StandardMessageView(context);
+            Client.StandardMessageView w = new StandardMessageView(context);
             w.ShowDialog();
             return context.OK;
         }
