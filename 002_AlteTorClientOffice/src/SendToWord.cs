@@ -319,6 +319,55 @@ namespace AlteTor.Client.Office
 
         }
 
+        /// <summary>
+        /// Sends the selection as Send does, then puts a bookmark round the whole new LINK field,
+        /// so REF fields can repeat its result and it survives the field's updates. The bookmark is
+        /// named after the Excel name the field links to, made a valid bookmark name: LinkedRange1
+        /// stays LinkedRange1, Chart 1 becomes Chart_1. Nothing is bookmarked when no field was added.
+        /// </summary>
+        public void SendBookmark()
+        {
+            if (TargetDocument == null)
+            {
+                if (WordApp == null)
+                {
+                    WordApp = getRunningWord();
+                    if (WordApp == null)
+                        return;
+                }
+                TargetDocument = WordApp.ActiveDocument;
+                if (TargetDocument == null)
+                    return;
+            }
+            // the field goes in at the selection, so the first link field from there on is the new one
+            int start = TargetDocument.Application.Selection.Range.Start;
+            int count = TargetDocument.Fields.Count;
+            Send();
+            if (TargetDocument.Fields.Count == count)
+                return;
+            foreach (Word.Field f in TargetDocument.Fields)
+            {
+                if (f.Type == Word.WdFieldType.wdFieldLink && f.Code.Start >= start)
+                {
+                    WordLinkField wlf = new WordLinkField();
+                    wlf.LoadInfo(f);
+                    // the field's braces lie just outside its code and its result
+                    Word.Range r = TargetDocument.Range(f.Code.Start - 1, f.Result.End + 1);
+                    TargetDocument.Bookmarks.Add(BookmarkName(wlf.ExcelName), r);
+                    return;
+                }
+            }
+        }
+
+        // Word bookmark names start with a letter, hold only letters, digits and '_', at most 40
+        private static string BookmarkName(string name)
+        {
+            string s = new string(name.Select(c => char.IsLetterOrDigit(c) ? c : '_').ToArray());
+            if (s == string.Empty || !char.IsLetter(s[0]))
+                s = "bk" + s;
+            return s.Length > 40 ? s.Substring(0, 40) : s;
+        }
+
 
         // deprecatd
         public void LinkSelection()
