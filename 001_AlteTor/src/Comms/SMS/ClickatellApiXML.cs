@@ -59,6 +59,7 @@ namespace AlteTor.Comms.SMS {
                 else {
                     resultx = xdoc.SelectSingleNode("//fault") as XmlElement;
                     String err = resultx.InnerText;
+                    xr.Close();
                     throw new Exception(err);
                 }
                 xr.Close();

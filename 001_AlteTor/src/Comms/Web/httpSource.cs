@@ -89,7 +89,7 @@ namespace AlteTor.Comms.Web {
                 } else {
                     // build up the filename from the destination file name
                     filename = Path.GetFileName(this.DestinationFileName);
-                    destPath = Path.GetFullPath(this.DestinationFileName);
+                    destPath = Path.GetDirectoryName(this.DestinationFileName);
                 }
             }
             // create a stream based on the output path
@@ -165,6 +165,7 @@ namespace AlteTor.Comms.Web {
             if (output != null) {
                 swExtensions.CopyTo(response.GetResponseStream(), output);
                 output.Close();
+                response.Close();
                 fireStatusChange("Completed");
                 return output.Name;
                 }   
