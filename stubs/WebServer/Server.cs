@@ -92,7 +92,7 @@ namespace WebServer
             }
             catch (Exception x)
             {
-                Write(resp, 500, "text/plain", x.Message);
+                try { Write(resp, 500, "text/plain", x.Message); } catch (Exception) { }   // the client may have gone
             }
         }
 
