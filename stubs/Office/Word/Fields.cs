@@ -47,7 +47,7 @@ namespace Microsoft.Office.Interop.Word
         public void Select() { Span(out _, out int e); story.Doc.ActiveWindow.Selection.Set(story, Begin.Pos, e + 1); }
         public void Delete() { Span(out _, out int e); story.Replace(Begin.Pos, e + 1, ""); }
 
-        internal List<string> Tokens() => Regex.Matches(Code.Text.Replace('\v', ' '), "\"((?:[^\"\\\\]|\\\\.)*)\"|(\\S+)").Cast<Match>()
+        internal List<string> Tokens() => Regex.Matches((Code.Text ?? "").Replace('\v', ' '), "\"((?:[^\"\\\\]|\\\\.)*)\"|(\\S+)").Cast<Match>()
             .Select(m => m.Groups[1].Success ? m.Groups[1].Value : m.Groups[2].Value).ToList();
         static readonly string[] keywords = { "LINK", "DOCPROPERTY", "REF", "SEQ" };
         static readonly WdFieldType[] types = { WdFieldType.wdFieldLink, WdFieldType.wdFieldDocProperty, WdFieldType.wdFieldRef, WdFieldType.wdFieldSequence };

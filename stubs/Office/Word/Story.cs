@@ -116,13 +116,14 @@ namespace Microsoft.Office.Interop.Word
     {
         internal readonly Story story;
         internal int start, end;
-        internal Range(Story story, int start, int end) { this.story = story; this.start = start; this.end = end; story.Track(this); }
+        internal Range(Story story, int start, int end) { this.story = story; this.end = Math.Min(end, story.Length); this.start = Math.Min(start, this.end); story.Track(this); }
 
         public int Start { get => start; set { start = value; end = Math.Max(end, value); } }
         public int End { get => end; set { end = value; start = Math.Min(start, value); } }
         public string Text
         {
-            get => story.Visible(start, end);
+            // as Word's through COM, the text of an empty range comes back null
+            get { string t = story.Visible(start, end); return t.Length == 0 ? null : t; }
             set { start = story.Replace(start, end, value ?? ""); end = start + (value ?? "").Length; }
         }
         public Document Document => story.Doc;
@@ -172,7 +173,6 @@ namespace Microsoft.Office.Interop.Word
         }
         public int Count => items.Count;
         public Paragraph this[int Index] => items[Index - 1];
-        public Paragraph First => items[0];
         public IEnumerator GetEnumerator() => items.GetEnumerator();
     }
 

@@ -103,7 +103,6 @@ namespace Microsoft.Office.Interop.Word
         readonly Table t;
         readonly int index;
         internal Row(Table t, int index) { this.t = t; this.index = index; if (index < 1 || index > t.rows) throw new ArgumentOutOfRangeException(nameof(index), "The requested member of the collection does not exist."); }
-        public int Index => index;
         public Cells Cells => new Cells(t, index);
         public Range Range => new Range(t.story, t.CellRange(index, 1).Start, t.CellRange(index, t.cols, true).End);
         public int HeadingFormat { get => t.heading[index - 1]; set => t.heading[index - 1] = value; }
