@@ -61,6 +61,7 @@ namespace Microsoft.Office.Interop.Word
             var text = new StringBuilder();
             var paras = new List<ParaProps>();
             var starts = new Dictionary<string, int>();
+            var marks = new List<(string, int, int)>();
             Table table = null;
             int cell = 0;
             foreach (var n in el.Nodes())
@@ -96,7 +97,7 @@ namespace Microsoft.Office.Interop.Word
                     case "bookmark": starts[(string)e.Attribute("name")] = text.Length; break;
                     case "bookmarkEnd":
                         string name = (string)e.Attribute("name");
-                        d.Bookmarks.Items.Add(new Bookmark(d.Bookmarks, name, new Range(s, starts[name], text.Length)));
+                        marks.Add((name, starts[name], text.Length));
                         break;
                 }
             }
@@ -104,6 +105,7 @@ namespace Microsoft.Office.Interop.Word
             s.Text.Clear().Append(text);
             s.Paras.Clear();
             s.Paras.AddRange(paras);
+            foreach (var (name, start, end) in marks) d.Bookmarks.Items.Add(new Bookmark(d.Bookmarks, name, new Range(s, start, end)));
         }
 
         public static void Save(_Document d, string file)
