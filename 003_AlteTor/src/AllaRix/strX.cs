@@ -82,7 +82,7 @@ namespace AllaRix
                 foreach (Range cell in r.Cells)
                 {
                     csout = csout + sep + cell.Value;
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(cell);
+                    if (Marshal.IsComObject(cell)) System.Runtime.InteropServices.Marshal.ReleaseComObject(cell);
                 }
                 return csout.Substring(sep.Length);
             }
@@ -198,7 +198,7 @@ namespace AllaRix
 
 
                 csout = csout + sep + substr;
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(cell);
+                if (Marshal.IsComObject(cell)) System.Runtime.InteropServices.Marshal.ReleaseComObject(cell);
             }
 
             return csout.Substring(sep.Length);

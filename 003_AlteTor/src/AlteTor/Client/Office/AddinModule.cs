@@ -22,7 +22,7 @@ namespace AlteTor.Client.Office
         /// </summary>
         private System.ComponentModel.IContainer components;
 
-        private System.Windows.Application theWPFApp;
+        private dynamic theWPFApp; // dynamic: a field of a WPF type stops the module loading where WPF is absent (Mono)
 
         public AddinModule()
         {
