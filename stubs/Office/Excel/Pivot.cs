@@ -324,9 +324,7 @@ namespace Microsoft.Office.Interop.Excel
         string autoSortField;
         public XlLayoutFormType LayoutForm { get; set; } = XlLayoutFormType.xlOutline;
         public bool LayoutBlankLine { get; set; }
-        /// <summary>Excel's twelve subtotal switches, a 1-based array (the first is Automatic).</summary>
-        public dynamic Subtotals { get; } = NewSubtotals();
-        static System.Array NewSubtotals() { var a = System.Array.CreateInstance(typeof(bool), new[] { 12 }, new[] { 1 }); a.SetValue(true, 1); return a; }
+        public dynamic Subtotals { get; } = new PivotSubtotals();
 
         /// <summary>"(All)" or the item a page field shows; setting it filters the table.</summary>
         public dynamic CurrentPage { get => currentPage; set { currentPage = value is PivotItem pi ? pi.Name : Convert.ToString(value); pt.Layout(); } }
@@ -374,6 +372,22 @@ namespace Microsoft.Office.Interop.Excel
 
         internal Range ItemRange(string key) => ItemAreas.TryGetValue(key, out var a) && a.Count > 0 ? new Range(pt.Sheet, a)
             : throw new COMExceptionStub("Unable to get the DataRange property of the PivotItem class");
+    }
+
+    /// <summary>Excel's twelve subtotal switches, indexed from 1. Automatic (1) on turns the others off; any other on turns Automatic off.</summary>
+    public class PivotSubtotals : IEnumerable
+    {
+        readonly bool[] on = { true, false, false, false, false, false, false, false, false, false, false, false };
+        public bool this[int Index]
+        {
+            get => on[Index - 1];
+            set
+            {
+                if (value && Index == 1) System.Array.Clear(on, 0, 12); else if (value) on[0] = false;
+                on[Index - 1] = value;
+            }
+        }
+        public IEnumerator GetEnumerator() => on.GetEnumerator();
     }
 
     public class PivotItems : IEnumerable

@@ -262,10 +262,28 @@ namespace Microsoft.Office.Interop.Excel
             Cells_.Clear();
             foreach (var m in moved)
                 Cells_[Key(row > 0 && m.r >= row ? m.r + n : m.r, col > 0 && m.c >= col ? m.c + n : m.c)] = m.cell;
+            foreach (var ws in Workbook.Sheets.Items)
+                foreach (var c in ws.Cells_.Values.Where(c => c.Formula != null)) c.Formula = Shift(c.Formula, ws, row, col, n);
+            foreach (var nm in Workbook.Names.Items) nm.RefersTo = Shift((string)nm.RefersTo, nm.Sheet, row, col, n);
+            foreach (var pc in Workbook.Caches.Items.Where(p => p.SourceData is string)) pc.SourceData = Shift((string)pc.SourceData, null, row, col, n);
+            foreach (var s in Workbook.Sheets.Items.SelectMany(w => w.Charts.Items).SelectMany(c => c.Chart.Series))
+            { s.XRef = Shift(s.XRef, null, row, col, n); s.VRef = Shift(s.VRef, null, row, col, n); s.NameRef = Shift(s.NameRef, null, row, col, n); }
             foreach (var lo in ListObjects.Items) lo.Area = Move(lo.Area, row, col, n);
             foreach (var pv in Pivots) pv.Dest = Move(pv.Dest, row, col, n);
             foreach (var s in Shapes.Items) { if (row > 0 && s.TopLeftCell.Row >= row) s.Top += n * RowHeight; if (col > 0 && s.TopLeftCell.Column >= col) s.Left += n * ColWidth; }
         }
+
+        static readonly Regex RefRx = new Regex(@"(?<![\w.$'])(?:(?<s>'(?:[^']|'')+'|[A-Za-z_][\w.]*)!)?(?<c1>\$?[A-Z]{1,3})(?<r1>\$?\d+)(?::(?<c2>\$?[A-Z]{1,3})(?<r2>\$?\d+))?(?![\w(!])");
+
+        // Moves the A1 references to this sheet in a formula, as Excel does when rows or columns are inserted.
+        string Shift(string text, Worksheet ctx, int row, int col, int n) => text == null ? null : RefRx.Replace(text, m =>
+        {
+            var sheet = m.Groups["s"].Success ? m.Groups["s"].Value.Trim('\'').Replace("''", "'") : ctx?.Name;
+            if (!string.Equals(sheet, Name, StringComparison.OrdinalIgnoreCase)) return m.Value;
+            string R(Group g) { var d = g.Value.StartsWith("$") ? "$" : ""; int v = int.Parse(g.Value.TrimStart('$')); return d + (row > 0 && v >= row ? v + n : v); }
+            string C(Group g) { var d = g.Value.StartsWith("$") ? "$" : ""; Area.TryParse(g.Value.TrimStart('$') + "1", out var a); return d + Area.Col(col > 0 && a.C1 >= col ? a.C1 + n : a.C1); }
+            return (m.Groups["s"].Success ? m.Groups["s"].Value + "!" : "") + C(m.Groups["c1"]) + R(m.Groups["r1"]) + (m.Groups["c2"].Success ? ":" + C(m.Groups["c2"]) + R(m.Groups["r2"]) : "");
+        });
 
         static Area Move(Area a, int row, int col, int n) => new Area(row > 0 && a.R1 >= row ? a.R1 + n : a.R1, col > 0 && a.C1 >= col ? a.C1 + n : a.C1,
             row > 0 && a.R1 >= row ? a.R2 + n : a.R2, col > 0 && a.C1 >= col ? a.C2 + n : a.C2);
