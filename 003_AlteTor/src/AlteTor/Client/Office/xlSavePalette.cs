@@ -16,7 +16,7 @@ namespace AlteTor.Client.Office
 
         public void SavePalette()
         {
-            Microsoft.Office.Interop.Excel.Application app = AddinModule.CurrentInstance.ExcelApp;
+            Microsoft.Office.Interop.Excel._Application app = AddinModule.CurrentInstance.ExcelApp;
             Microsoft.Office.Interop.Excel.Chart ch = app.ActiveChart;
 
             if (getPalettePath())
@@ -32,7 +32,7 @@ namespace AlteTor.Client.Office
             if(!Directory.Exists(palettePath))
                 Directory.CreateDirectory(palettePath);
 
-            Microsoft.Office.Interop.Excel.Application app = AddinModule.CurrentInstance.ExcelApp;
+            Microsoft.Office.Interop.Excel._Application app = AddinModule.CurrentInstance.ExcelApp;
 
             object o = app.GetSaveAsFilename(palettePath,
                 "Pineapples Colour Palettes (*.pcp),*.pcp",
