@@ -144,13 +144,13 @@ namespace AlteTor.Client.Office
         public Microsoft.Office.Interop.Excel.ListObject ExcelList
         {
             get { return xlist_; }
-            set { xlist_ = value; currentRow = 1; }
+            set { xlist_ = value; currentRow = 0; }
         }
 
         public override object getValue(string name)
         {
             if (CurrentListRow != null)
-                return ExcelList.ListColumns[name].DataBodyRange.Cells[currentRow, 1];
+                return ExcelList.ListColumns[name].DataBodyRange.Cells[currentRow, 1].Value;
             else
                 return null;
         }
@@ -158,7 +158,7 @@ namespace AlteTor.Client.Office
         public override object getValue(int i)
         {
             if (CurrentListRow != null)
-                return ExcelList.ListColumns[i].DataBodyRange.Cells[currentRow, 1];
+                return ExcelList.ListColumns[i].DataBodyRange.Cells[currentRow, 1].Value;
             else
                 return null;
         }
@@ -170,7 +170,7 @@ namespace AlteTor.Client.Office
 
         public override void Reset()
         {
-            currentRow = 1;
+            currentRow = 0;
         }
 
         public override bool MoveNext()
@@ -190,7 +190,7 @@ namespace AlteTor.Client.Office
 
         public override object Current
         {
-            get { return ExcelList.ListRows[CurrentIndex]; }
+            get { return ExcelList.ListRows[currentRow]; }
         }
     }
 
@@ -227,10 +227,10 @@ namespace AlteTor.Client.Office
 
         public override object getValue(string name)
         {
-            int i = 1;
+            int i = HasHeaderRow ? (int)ExcelRange.Application.WorksheetFunction.Match(name, ExcelRange.Rows[1], 0) : 1;
 
              if (CurrentRow != null)
-                return ExcelRange.Cells[CurrentRow, i];
+                return ExcelRange.Cells[CurrentIndex, i].Value;
             else
                 return null;
         }
@@ -238,7 +238,7 @@ namespace AlteTor.Client.Office
         public override object getValue(int i)
         {
             if (CurrentRow != null)
-                return ExcelRange.Cells[CurrentRow, i];
+                return ExcelRange.Cells[CurrentIndex, i].Value;
             else
                 return null;
         }
@@ -247,6 +247,9 @@ namespace AlteTor.Client.Office
         {
             get { return ExcelRange.Rows.Count; }
         }
+
+        // the first MoveNext steps onto the first row below the header
+        public override void Reset() { CurrentIndex = HasHeaderRow ? 1 : 0; }
 
       
         public Microsoft.Office.Interop.Excel.Range CurrentRow
@@ -286,12 +289,12 @@ namespace AlteTor.Client.Office
         }
         public override object getValue(string name)
         {
-            return ExcelNames.Item(name, Type.Missing, Type.Missing).Value;
+            return ExcelNames.Item(name, Type.Missing, Type.Missing).RefersToRange.Value;
         }
 
         public override object getValue(int i)
         {
-            return ExcelNames.Item(i);
+            return ExcelNames.Item(i).RefersToRange.Value;
         }
 
         public override int Count
@@ -299,6 +302,8 @@ namespace AlteTor.Client.Office
             // each names collection gets one call out the doc properties
             get { return 1; }
         }
+
+        public override void Reset() { CurrentIndex = 0; }
 
         public override object Current
         {
