@@ -71,7 +71,8 @@ namespace Microsoft.Office.Interop.Outlook
         public Attachments Attachments { get; } = new Attachments();
         public bool Displayed { get; private set; }
         public bool IsSent { get; private set; }
-        public void Display(object Modal = null) { Displayed = true; if (!app.Displayed.Contains(this)) app.Displayed.Add(this); }
+        /// <summary>A modal window is closed by the user before Display returns: the mail is then no longer displayed.</summary>
+        public void Display(object Modal = null) { Displayed = !(Modal is bool m && m); if (Displayed && !app.Displayed.Contains(this)) app.Displayed.Add(this); }
         public void Send() { IsSent = true; app.Sent.Add(this); }
     }
 }

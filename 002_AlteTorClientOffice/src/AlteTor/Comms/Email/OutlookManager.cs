@@ -58,7 +58,7 @@ namespace AlteTor.Comms.Email
                 (Microsoft.Office.Interop.Outlook.MailItem)App().CreateItem(Microsoft.Office.Interop.Outlook.OlItemType.olMailItem);
 
             mailitem.Recipients.Add(recipientEMail);
-            mailitem.Display(true);
+            mailitem.Display(false);
             return mailitem;
         }
 
