@@ -373,7 +373,7 @@ namespace AllaRix
                         words += "-" + unitsMap[number % 10];
                 }
             }
-            return words;
+            return words.TrimEnd();
         }
 
         public string strXFormat(string FormatString, object arg0 = null, object arg1 = null, object arg2 = null,

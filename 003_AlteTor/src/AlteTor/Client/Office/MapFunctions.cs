@@ -123,7 +123,7 @@ namespace AlteTor.Client.Office
                     foreach (Excel.PivotItem j in pdistrict.PivotItems())
                     {
                         object oval = pm.pvSum(ValueFieldName, pt, CountryFieldName, i.Name, f1, i1, f2, i2
-                        , string.Empty, null, string.Empty, null, string.Empty, null, string.Empty, null, string.Empty, null, string.Empty, null, string.Empty, null);
+                        , DistrictFieldName, j.Name, f3, i3, f4, i4, f5, i5, f6, i6, f7, i7, f8, i8);
                         if (oval != null)
                         {
                             val = Convert.ToDouble(oval);
