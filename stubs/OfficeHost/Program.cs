@@ -99,6 +99,7 @@ namespace OfficeHost
         static void Run(List<string> t)
         {
             string Rest(int i) => string.Join(" ", t.Skip(i).Select(Unquote));
+            if (xl == null && new[] { "calc", "call", "inputbox" }.Contains(t[0].ToLowerInvariant())) throw new ArgumentException(t[0] + " is an Excel command");
             switch (t[0].ToLowerInvariant())
             {
                 case "select": if (xl != null) SelectExcel(Rest(1)); else SelectWord(t.Skip(1).ToList()); break;
