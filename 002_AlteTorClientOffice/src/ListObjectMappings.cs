@@ -81,10 +81,10 @@ namespace AlteTor.Client.Office
                     if (lcm != null)
                     {
                         // found an existing mapping
-                        this[t].Mapping = n.Name;
+                        this[t].Mapping = n.Name.TrimEnd('_');
                         // Setting both values to the same name marks the loaded link as unchanged;
                         // if several names match one column, the last one scanned wins.
-                        this[t].OriginalMapping = n.Name;
+                        this[t].OriginalMapping = n.Name.TrimEnd('_');
                     }
                 }
             }

@@ -63,6 +63,10 @@ namespace AlteTor.Client.Office {
         private AddinExpress.MSO.ADXContextMenu adxDPTControl;
         
         private AddinExpress.MSO.ADXCommandBarButton adxDPTRefreshDropdown;
+        private AddinExpress.MSO.ADXCommandBarButton adxListDPTEditConnectionx;
+        private AddinExpress.MSO.ADXCommandBarButton adxListColumnNameMappingsx;
+        private AddinExpress.MSO.ADXCommandBarButton adxLOSendHeadersx;
+        private AddinExpress.MSO.ADXCommandBarButton adxLOSendDatax;
         
         private AddinExpress.MSO.ADXCommandBarButton adxPivotToXmlx;
         
@@ -211,6 +215,10 @@ namespace AlteTor.Client.Office {
             this.adxPivotCellStylesx = new AddinExpress.MSO.ADXCommandBarButton(this.components);
             this.adxDPTControl = new AddinExpress.MSO.ADXContextMenu(this.components);
             this.adxDPTRefreshDropdown = new AddinExpress.MSO.ADXCommandBarButton(this.components);
+            this.adxListDPTEditConnectionx = new AddinExpress.MSO.ADXCommandBarButton(this.components);
+            this.adxListColumnNameMappingsx = new AddinExpress.MSO.ADXCommandBarButton(this.components);
+            this.adxLOSendHeadersx = new AddinExpress.MSO.ADXCommandBarButton(this.components);
+            this.adxLOSendDatax = new AddinExpress.MSO.ADXCommandBarButton(this.components);
             this.adxWordLinkRibbonContext = new AddinExpress.MSO.ADXRibbonContextMenu(this.components);
             this.adxDPTWordLinkProps = new AddinExpress.MSO.ADXRibbonButton(this.components);
             this.btnDPTUpdateLink = new AddinExpress.MSO.ADXRibbonButton(this.components);
@@ -674,6 +682,10 @@ namespace AlteTor.Client.Office {
             this.adxDPTControl.CommandBarName = "Button";
             this.adxDPTControl.CommandBarTag = "29d7caed-d37e-4d6b-b04f-4e903bae40e7";
             this.adxDPTControl.Controls.Add(this.adxDPTRefreshDropdown);
+            this.adxDPTControl.Controls.Add(this.adxListDPTEditConnectionx);
+            this.adxDPTControl.Controls.Add(this.adxListColumnNameMappingsx);
+            this.adxDPTControl.Controls.Add(this.adxLOSendHeadersx);
+            this.adxDPTControl.Controls.Add(this.adxLOSendDatax);
             this.adxDPTControl.SupportedApp = AddinExpress.MSO.ADXOfficeHostApp.ohaExcel;
             this.adxDPTControl.SupportedApps = AddinExpress.MSO.ADXOfficeHostApp.ohaExcel;
             this.adxDPTControl.Temporary = true;
@@ -687,6 +699,14 @@ namespace AlteTor.Client.Office {
             this.adxDPTRefreshDropdown.Temporary = true;
             this.adxDPTRefreshDropdown.UpdateCounter = 6;
             this.adxDPTRefreshDropdown.Click += new AddinExpress.MSO.ADXClick_EventHandler(this.adxDPTRefreshDropdown_Click);
+            this.adxListDPTEditConnectionx.Caption = "DPT Edit Connection";
+            this.adxListDPTEditConnectionx.Click += new AddinExpress.MSO.ADXClick_EventHandler(this.adxListDPTEditConnection_Click);
+            this.adxListColumnNameMappingsx.Caption = "DPT Column Mappings";
+            this.adxListColumnNameMappingsx.Click += new AddinExpress.MSO.ADXClick_EventHandler(this.adxListColumnNameMappings_Click);
+            this.adxLOSendHeadersx.Caption = "Send with Headers";
+            this.adxLOSendHeadersx.Click += new AddinExpress.MSO.ADXClick_EventHandler(this.adxLOSendHeaders_Click);
+            this.adxLOSendDatax.Caption = "Send Data Only";
+            this.adxLOSendDatax.Click += new AddinExpress.MSO.ADXClick_EventHandler(this.adxLOSendData_Click);
             // 
             // adxWordLinkRibbonContext
             // 
