@@ -245,7 +245,11 @@ namespace AlteTor.Tests
             Assert.Equal("OLEDB;Provider=SQLNCLI11;Server=srv9;Database=parts;Trusted_Connection=yes", (string)wb.Connections["Parts"].OLEDBConnection.Connection);
             vm.NewDatabase = "archive";
             vm.ChangeConnectionCommand.Execute(null);
+            vm.SelectedIndex = 1;
+            vm.CloneCurrentCommand.Execute(null);
+            Assert.Equal(2, vm.SelectedIndex);
             vm.RefreshAllCommand.Execute(null);
+            Assert.EndsWith("*/select * from parts", (string)wb.Connections["Parts (copy)"].OLEDBConnection.CommandText);
             Assert.Contains("Database=archive", (string)wb.Connections["Parts"].OLEDBConnection.Connection);
             foreach (Excel.WorkbookConnection c in wb.Connections) Assert.Equal(1, c.RefreshCount);
         }
