@@ -3,7 +3,8 @@
  * bookmarks. A field is \u0013 code \u0014 result \u0015 in the text; its type is the code's first
  * word. Update: DOCPROPERTY shows the custom property, REF the bookmark's text, SEQ a running number
  * per identifier (\c repeats, \r n resets); LINK asks Application.LinkSource for the linked values
- * and shows them as a picture (\p, \b), a table (\h, \r) or text, and keeps its result without them.
+ * and shows them as a picture (\p, \b), a table (\h, \r; \f 2 or 5 keeps the table style) or text, and keeps
+ * its result without them.
  */
 using System;
 using System.Collections;
@@ -108,7 +109,13 @@ namespace Microsoft.Office.Interop.Word
             {
                 int r0 = v.GetLowerBound(0), c0 = v.GetLowerBound(1);
                 Func<int, int, string> cell = (r, c) => Convert.ToString(v[r0 + r - 1, c0 + c - 1], CultureInfo.CurrentCulture);
-                if (Has(t, "\\h") || Has(t, "\\r")) Table.Create(res, v.GetLength(0), v.GetLength(1), cell);
+                if (Has(t, "\\h") || Has(t, "\\r"))
+                {
+                    // \f 2 and \f 5 keep the destination's formatting: the new table takes the old one's style
+                    int f = t.FindIndex(x => x == "\\f");
+                    string keep = f > 0 && f + 1 < t.Count && (t[f + 1] == "2" || t[f + 1] == "5") ? res.Tables.Cast<Table>().FirstOrDefault()?.style : null;
+                    Table.Create(res, v.GetLength(0), v.GetLength(1), cell).style = keep;
+                }
                 else res.Text = string.Join("\r", Enumerable.Range(1, v.GetLength(0)).Select(r => string.Join("\t", Enumerable.Range(1, v.GetLength(1)).Select(c => cell(r, c)))));
             }
         }
