@@ -282,18 +282,8 @@ namespace AlteTor.Client.Office
         /// </summary>
         public void Send()
         {
-            if (TargetDocument == null)
-            {
-                if (WordApp == null)
-                {
-                    WordApp = getRunningWord();
-                    if (WordApp == null)
-                        return;
-                }
-                TargetDocument = WordApp.ActiveDocument;
-                if (TargetDocument == null)
-                    return;
-            }
+            if (!findTarget())
+                return;
 
             switch (SelectionType)
             {
@@ -319,6 +309,24 @@ namespace AlteTor.Client.Office
 
         }
 
+        // the target document: TargetDocument as set, else the running Word's active document
+        private bool findTarget()
+        {
+            if (TargetDocument == null)
+            {
+                if (WordApp == null)
+                {
+                    WordApp = getRunningWord();
+                    if (WordApp == null)
+                        return false;
+                }
+                TargetDocument = WordApp.ActiveDocument;
+                if (TargetDocument == null)
+                    return false;
+            }
+            return true;
+        }
+
         /// <summary>
         /// Sends the selection as Send does, then puts a bookmark round the whole new LINK field,
         /// so REF fields can repeat its result and it survives the field's updates. The bookmark is
@@ -327,18 +335,8 @@ namespace AlteTor.Client.Office
         /// </summary>
         public void SendBookmark()
         {
-            if (TargetDocument == null)
-            {
-                if (WordApp == null)
-                {
-                    WordApp = getRunningWord();
-                    if (WordApp == null)
-                        return;
-                }
-                TargetDocument = WordApp.ActiveDocument;
-                if (TargetDocument == null)
-                    return;
-            }
+            if (!findTarget())
+                return;
             // the field goes in at the selection, so the first link field from there on is the new one
             int start = TargetDocument.Application.Selection.Range.Start;
             int count = TargetDocument.Fields.Count;
