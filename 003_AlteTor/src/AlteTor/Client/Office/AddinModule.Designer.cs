@@ -162,6 +162,10 @@ namespace AlteTor.Client.Office {
         
         private AddinExpress.MSO.ADXRibbonButton adxPivotSendtoWord;
         
+        private AddinExpress.MSO.ADXRibbonButton btnMap;
+        
+        private AddinExpress.MSO.ADXCommandBarButton adxListFormatToPublishx;
+        
         private void InitializeComponent()
         {
             this.components = new System.ComponentModel.Container();
@@ -172,6 +176,7 @@ namespace AlteTor.Client.Office {
             this.dptImageList = new System.Windows.Forms.ImageList(this.components);
             this.btnSendAsBookmark = new AddinExpress.MSO.ADXRibbonButton(this.components);
             this.cbReportYear = new AddinExpress.MSO.ADXRibbonComboBox(this.components);
+            this.btnMap = new AddinExpress.MSO.ADXRibbonButton(this.components);
             this.adxRibbonItem1 = new AddinExpress.MSO.ADXRibbonItem(this.components);
             this.adxRibbonItem2 = new AddinExpress.MSO.ADXRibbonItem(this.components);
             this.adxRibbonItem3 = new AddinExpress.MSO.ADXRibbonItem(this.components);
@@ -211,6 +216,7 @@ namespace AlteTor.Client.Office {
             this.adxPivotCellStylesx = new AddinExpress.MSO.ADXCommandBarButton(this.components);
             this.adxDPTControl = new AddinExpress.MSO.ADXContextMenu(this.components);
             this.adxDPTRefreshDropdown = new AddinExpress.MSO.ADXCommandBarButton(this.components);
+            this.adxListFormatToPublishx = new AddinExpress.MSO.ADXCommandBarButton(this.components);
             this.adxWordLinkRibbonContext = new AddinExpress.MSO.ADXRibbonContextMenu(this.components);
             this.adxDPTWordLinkProps = new AddinExpress.MSO.ADXRibbonButton(this.components);
             this.btnDPTUpdateLink = new AddinExpress.MSO.ADXRibbonButton(this.components);
@@ -260,6 +266,7 @@ namespace AlteTor.Client.Office {
             this.groupPivot.Controls.Add(this.btnSendToWord);
             this.groupPivot.Controls.Add(this.btnSendAsBookmark);
             this.groupPivot.Controls.Add(this.cbReportYear);
+            this.groupPivot.Controls.Add(this.btnMap);
             this.groupPivot.Id = "adxRibbonGroup_0b78e8873a8a4809941abc2c5a58b584";
             this.groupPivot.ImageTransparentColor = System.Drawing.Color.Transparent;
             this.groupPivot.Ribbons = AddinExpress.MSO.ADXRibbons.msrExcelWorkbook;
@@ -339,6 +346,13 @@ namespace AlteTor.Client.Office {
             this.cbReportYear.Items.Add(this.adxRibbonItem6);
             this.cbReportYear.Ribbons = AddinExpress.MSO.ADXRibbons.msrExcelWorkbook;
             this.cbReportYear.OnChange += new AddinExpress.MSO.ADXRibbonOnActionChange_EventHandler(this.cbReportYear_OnChange);
+            // 
+            // btnMap
+            // 
+            this.btnMap.Caption = "Map";
+            this.btnMap.Id = "adxRibbonButton_f309291d857c482ba28ac51ac9ce1b82";
+            this.btnMap.Ribbons = AddinExpress.MSO.ADXRibbons.msrExcelWorkbook;
+            this.btnMap.OnClick += new AddinExpress.MSO.ADXRibbonOnAction_EventHandler(this.btnMap_OnClick);
             // 
             // adxRibbonItem1
             // 
@@ -674,6 +688,7 @@ namespace AlteTor.Client.Office {
             this.adxDPTControl.CommandBarName = "Button";
             this.adxDPTControl.CommandBarTag = "29d7caed-d37e-4d6b-b04f-4e903bae40e7";
             this.adxDPTControl.Controls.Add(this.adxDPTRefreshDropdown);
+            this.adxDPTControl.Controls.Add(this.adxListFormatToPublishx);
             this.adxDPTControl.SupportedApp = AddinExpress.MSO.ADXOfficeHostApp.ohaExcel;
             this.adxDPTControl.SupportedApps = AddinExpress.MSO.ADXOfficeHostApp.ohaExcel;
             this.adxDPTControl.Temporary = true;
@@ -687,6 +702,13 @@ namespace AlteTor.Client.Office {
             this.adxDPTRefreshDropdown.Temporary = true;
             this.adxDPTRefreshDropdown.UpdateCounter = 6;
             this.adxDPTRefreshDropdown.Click += new AddinExpress.MSO.ADXClick_EventHandler(this.adxDPTRefreshDropdown_Click);
+            // 
+            // adxListFormatToPublishx
+            // 
+            this.adxListFormatToPublishx.Caption = "DPT Format to Publish";
+            this.adxListFormatToPublishx.ControlTag = "dc6e022b-0d23-462e-acd4-e293e22d3f0c";
+            this.adxListFormatToPublishx.Temporary = true;
+            this.adxListFormatToPublishx.Click += new AddinExpress.MSO.ADXClick_EventHandler(this.adxListFormatToPublish_Click);
             // 
             // adxWordLinkRibbonContext
             // 
