@@ -67,16 +67,16 @@ namespace AlteTor.Client.Office
 
             string z = formula.Substring(0, 1);
 
-            // The first character decides where the part ends: at ")" or "}" for grouped parts,
+            // The first character decides where the part ends: just after ")" or "}" for grouped parts,
             // otherwise at the next comma; j holds that end index for the Substring below.
             switch (z)
             {
                 case "(":
-                    j = formula.IndexOf(")");
+                    j = formula.IndexOf(")") + 1;
                     XValuesType = dptChartSeriesDataType.dptSeriesDataMultipleRange;
                     break;
                 case "{":
-                    j = formula.IndexOf("}");
+                    j = formula.IndexOf("}") + 1;
                     XValuesType = dptChartSeriesDataType.dptSeriesDataArray;
                     break;
                 default:
@@ -95,11 +95,11 @@ namespace AlteTor.Client.Office
             switch (formula.Substring(0, 1))
             {
                 case "(":
-                    j = formula.IndexOf(")");
+                    j = formula.IndexOf(")") + 1;
                     ValuesType = dptChartSeriesDataType.dptSeriesDataMultipleRange;
                     break;
                 case "{":
-                    j = formula.IndexOf("}");
+                    j = formula.IndexOf("}") + 1;
                     ValuesType = dptChartSeriesDataType.dptSeriesDataArray;
                     break;
                 default:
