@@ -98,8 +98,8 @@ namespace AlteTor.Client.Office
 
                     var myColor = mocl.ColourList[i];
 
-                    mwk.Colors[16 + i] = myColor;
-                    mwk.Colors[24 + i] = myColor;
+                    mwk.Colors[17 + i] = myColor;
+                    mwk.Colors[25 + i] = myColor;
                 }
 
 
