@@ -32,6 +32,7 @@ namespace WebServer
         readonly XElement config;
         readonly Dictionary<string, byte[]> challenges = new Dictionary<string, byte[]>();
         public readonly List<XElement> Sent = new List<XElement>();
+        public readonly List<string> Rendered = new List<string>();   // the MapDefinition of each picture asked for
         public int Port { get; }
 
         // port 0: the port server.xml names
@@ -186,6 +187,7 @@ namespace WebServer
             if (format == "IMAGE")
             {
                 // a map or chart: a blank picture (no renderer here)
+                Rendered.Add(args["MapDefinition"].FirstOrDefault());
                 var pic = new MemoryStream();
                 using (var bmp = new Bitmap(400, 300))
                 {
