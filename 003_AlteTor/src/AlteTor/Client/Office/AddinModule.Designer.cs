@@ -166,6 +166,10 @@ namespace AlteTor.Client.Office {
         
         private AddinExpress.MSO.ADXRibbonButton adxPivotSendtoWord;
         
+        private AddinExpress.MSO.ADXRibbonButton btnMap;
+        
+        private AddinExpress.MSO.ADXCommandBarButton adxListFormatToPublishx;
+        
         private void InitializeComponent()
         {
             this.components = new System.ComponentModel.Container();
@@ -176,6 +180,7 @@ namespace AlteTor.Client.Office {
             this.dptImageList = new System.Windows.Forms.ImageList(this.components);
             this.btnSendAsBookmark = new AddinExpress.MSO.ADXRibbonButton(this.components);
             this.cbReportYear = new AddinExpress.MSO.ADXRibbonComboBox(this.components);
+            this.btnMap = new AddinExpress.MSO.ADXRibbonButton(this.components);
             this.adxRibbonItem1 = new AddinExpress.MSO.ADXRibbonItem(this.components);
             this.adxRibbonItem2 = new AddinExpress.MSO.ADXRibbonItem(this.components);
             this.adxRibbonItem3 = new AddinExpress.MSO.ADXRibbonItem(this.components);
@@ -219,6 +224,7 @@ namespace AlteTor.Client.Office {
             this.adxListColumnNameMappingsx = new AddinExpress.MSO.ADXCommandBarButton(this.components);
             this.adxLOSendHeadersx = new AddinExpress.MSO.ADXCommandBarButton(this.components);
             this.adxLOSendDatax = new AddinExpress.MSO.ADXCommandBarButton(this.components);
+            this.adxListFormatToPublishx = new AddinExpress.MSO.ADXCommandBarButton(this.components);
             this.adxWordLinkRibbonContext = new AddinExpress.MSO.ADXRibbonContextMenu(this.components);
             this.adxDPTWordLinkProps = new AddinExpress.MSO.ADXRibbonButton(this.components);
             this.btnDPTUpdateLink = new AddinExpress.MSO.ADXRibbonButton(this.components);
@@ -268,6 +274,7 @@ namespace AlteTor.Client.Office {
             this.groupPivot.Controls.Add(this.btnSendToWord);
             this.groupPivot.Controls.Add(this.btnSendAsBookmark);
             this.groupPivot.Controls.Add(this.cbReportYear);
+            this.groupPivot.Controls.Add(this.btnMap);
             this.groupPivot.Id = "adxRibbonGroup_0b78e8873a8a4809941abc2c5a58b584";
             this.groupPivot.ImageTransparentColor = System.Drawing.Color.Transparent;
             this.groupPivot.Ribbons = AddinExpress.MSO.ADXRibbons.msrExcelWorkbook;
@@ -347,6 +354,13 @@ namespace AlteTor.Client.Office {
             this.cbReportYear.Items.Add(this.adxRibbonItem6);
             this.cbReportYear.Ribbons = AddinExpress.MSO.ADXRibbons.msrExcelWorkbook;
             this.cbReportYear.OnChange += new AddinExpress.MSO.ADXRibbonOnActionChange_EventHandler(this.cbReportYear_OnChange);
+            // 
+            // btnMap
+            // 
+            this.btnMap.Caption = "Map";
+            this.btnMap.Id = "adxRibbonButton_f309291d857c482ba28ac51ac9ce1b82";
+            this.btnMap.Ribbons = AddinExpress.MSO.ADXRibbons.msrExcelWorkbook;
+            this.btnMap.OnClick += new AddinExpress.MSO.ADXRibbonOnAction_EventHandler(this.btnMap_OnClick);
             // 
             // adxRibbonItem1
             // 
@@ -686,6 +700,7 @@ namespace AlteTor.Client.Office {
             this.adxDPTControl.Controls.Add(this.adxListColumnNameMappingsx);
             this.adxDPTControl.Controls.Add(this.adxLOSendHeadersx);
             this.adxDPTControl.Controls.Add(this.adxLOSendDatax);
+            this.adxDPTControl.Controls.Add(this.adxListFormatToPublishx);
             this.adxDPTControl.SupportedApp = AddinExpress.MSO.ADXOfficeHostApp.ohaExcel;
             this.adxDPTControl.SupportedApps = AddinExpress.MSO.ADXOfficeHostApp.ohaExcel;
             this.adxDPTControl.Temporary = true;
@@ -707,6 +722,13 @@ namespace AlteTor.Client.Office {
             this.adxLOSendHeadersx.Click += new AddinExpress.MSO.ADXClick_EventHandler(this.adxLOSendHeaders_Click);
             this.adxLOSendDatax.Caption = "Send Data Only";
             this.adxLOSendDatax.Click += new AddinExpress.MSO.ADXClick_EventHandler(this.adxLOSendData_Click);
+            // 
+            // adxListFormatToPublishx
+            // 
+            this.adxListFormatToPublishx.Caption = "DPT Format to Publish";
+            this.adxListFormatToPublishx.ControlTag = "dc6e022b-0d23-462e-acd4-e293e22d3f0c";
+            this.adxListFormatToPublishx.Temporary = true;
+            this.adxListFormatToPublishx.Click += new AddinExpress.MSO.ADXClick_EventHandler(this.adxListFormatToPublish_Click);
             // 
             // adxWordLinkRibbonContext
             // 
