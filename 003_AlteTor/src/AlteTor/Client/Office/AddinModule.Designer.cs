@@ -714,13 +714,33 @@ namespace AlteTor.Client.Office {
             this.adxDPTRefreshDropdown.Temporary = true;
             this.adxDPTRefreshDropdown.UpdateCounter = 6;
             this.adxDPTRefreshDropdown.Click += new AddinExpress.MSO.ADXClick_EventHandler(this.adxDPTRefreshDropdown_Click);
+            // 
+            // adxListDPTEditConnectionx
+            // 
             this.adxListDPTEditConnectionx.Caption = "DPT Edit Connection";
+            this.adxListDPTEditConnectionx.ControlTag = "9b201f92-e7ad-4099-90d0-6afa7d1601f1";
+            this.adxListDPTEditConnectionx.Temporary = true;
             this.adxListDPTEditConnectionx.Click += new AddinExpress.MSO.ADXClick_EventHandler(this.adxListDPTEditConnection_Click);
+            // 
+            // adxListColumnNameMappingsx
+            // 
             this.adxListColumnNameMappingsx.Caption = "DPT Column Mappings";
+            this.adxListColumnNameMappingsx.ControlTag = "e3c9c205-9f73-4194-a433-684179a9f5dd";
+            this.adxListColumnNameMappingsx.Temporary = true;
             this.adxListColumnNameMappingsx.Click += new AddinExpress.MSO.ADXClick_EventHandler(this.adxListColumnNameMappings_Click);
+            // 
+            // adxLOSendHeadersx
+            // 
             this.adxLOSendHeadersx.Caption = "Send with Headers";
+            this.adxLOSendHeadersx.ControlTag = "7d7187e3-9c14-4e76-b0eb-ad0d4abf0d3d";
+            this.adxLOSendHeadersx.Temporary = true;
             this.adxLOSendHeadersx.Click += new AddinExpress.MSO.ADXClick_EventHandler(this.adxLOSendHeaders_Click);
+            // 
+            // adxLOSendDatax
+            // 
             this.adxLOSendDatax.Caption = "Send Data Only";
+            this.adxLOSendDatax.ControlTag = "ef2d9d8d-d94a-48e6-9d64-854398a9f018";
+            this.adxLOSendDatax.Temporary = true;
             this.adxLOSendDatax.Click += new AddinExpress.MSO.ADXClick_EventHandler(this.adxLOSendData_Click);
             // 
             // adxListFormatToPublishx
