@@ -65,19 +65,11 @@ namespace AlteTor.Tests
         static Word.Table Plain(Word.Document d) => d.Tables[d.Tables.Count];
 
         [Fact]
-        public void W1_UpdateFields_RefreshesBodyAndHeaderFieldsBelowTheExcelLookup()
+        public void W1_UpdateFields_RefreshesBodyAndHeaderFields()
         {
             var d = Open();
-            // the button reaches DocumentLinks.RefreshLinks, which looks for Excel in the running object table (absent on Mono)
-            Assert.IsType<DllNotFoundException>(Record.Exception(() => AddinHost.Click(AddinHost.Word(app), "adxWordUpdateLinks")));
-            var dl = new DocumentLinks(d);
-            Assert.Equal(book.ToLower(), Assert.Single(dl).WorkbookFullName.ToLower());
-            Assert.Equal(3, dl[0].Fields.Count);
-            Assert.Equal(3, dl[0].NumTables);
-            // what RefreshLinks does once Excel is found: the body's fields, then the primary header's and footer's
-            foreach (Word.Field f in d.Fields) dl.RefreshField(f);
-            foreach (Word.Field f in d.Sections[1].Headers[Word.WdHeaderFooterIndex.wdHeaderFooterPrimary].Range.Fields) dl.RefreshField(f);
-
+            // no Excel runs (no running object table on Mono): the add-in starts one, opens the workbook, then quits it
+            AddinHost.Click(AddinHost.Word(app), "adxWordUpdateLinks");
             var hdr = Field(d, "Sales_Hdr").Result;
             Assert.Equal("Region\aAmount\aNorth\a10\aSouth\a7\a", hdr.Text);
             Assert.Equal("Grid", hdr.Tables[1].get_Style().NameLocal);            // \f 5: the destination's table style stays
@@ -94,15 +86,10 @@ namespace AlteTor.Tests
         public void W2_DptUpdateLink_RefreshesTheFieldUnderTheCursor()
         {
             var d = Open();
-            int pos = Field(d, "Sales\"").Result.Start + 1;
-            Cursor(d, pos);
+            Cursor(d, Field(d, "Sales\"").Result.Start + 1);
             AddinHost.Click(AddinHost.Word(app), "btnDPTUpdateLink");
-            // the handler found the field, put the selection back and met the missing Excel lookup inside its catch
-            Assert.Equal(pos, app.Selection.Start);
             Assert.True(app.ScreenUpdating);
-
-            var f = app.Selection.Range.Fields[1];
-            new DocumentLinks(d).RefreshField(f);
+            var f = Field(d, "Sales\"");
             Assert.Equal(" LINK Excel.Sheet.12 \"" + book + "\" \"Sheet1!Sales\" \\a \\f 4 \\r  ", f.Code.Text); // \f 4 with \r drops MERGEFORMAT
             Assert.Equal("North\a10\aSouth\a7\a", f.Result.Text);
             Assert.Equal("Old", Field(d, "DOCPROPERTY").Result.Text);                // only the field under the cursor
@@ -118,9 +105,7 @@ namespace AlteTor.Tests
             vm.ChangeToDocumentPathCommand.Execute(null);
             Assert.Equal(book, link.WorkbookFullName);
             Assert.True(link.WorkbookFound);
-            // Apply goes to Excel first (absent here); then each workbook's fields take the new name
-            Assert.IsType<DllNotFoundException>(Record.Exception(() => vm.ApplyCommand.Execute(null)));
-            link.Apply();
+            vm.ApplyCommand.Execute(null);                                           // each workbook's fields take the new name
             Assert.All(d.Fields.Cast<Word.Field>().Where(f => f.Type == Word.WdFieldType.wdFieldLink), f => Assert.Equal(book, f.LinkFormat.SourceFullName));
             Assert.Equal("Sales 2020", Field(d, "Title").Result.Text);
             Assert.Equal("Region\aAmount\aNorth\a10\aSouth\a7\a", Field(d, "Sales_Hdr").Result.Text);
@@ -142,14 +127,10 @@ namespace AlteTor.Tests
             Assert.Equal("Beta", d.CustomDocumentProperties["Client"].Value);
 
             vm.DocProperties["Year"].Value = 2021;
-            // Apply and Refresh writes the properties, then goes to Excel for the links (absent here)
-            Assert.IsType<DllNotFoundException>(Record.Exception(() => vm.ApplyAndRefreshCommand.Execute(null)));
+            // Apply and Refresh writes the properties, pushes them to the linked workbook's names, saves it and updates the fields
+            vm.ApplyAndRefreshCommand.Execute(null);
             Assert.Equal(2021, d.CustomDocumentProperties["Year"].Value);
-            // what RefreshSource does with each linked workbook: the properties go to its names, then the fields update
-            var wb = xl.Workbooks.Open(book);
-            Assert.True(new ExcelWorkbookWrapper(wb).PushValues(vm.DocProperties.WordDocument.CustomDocumentProperties));
-            Assert.Equal("Beta", ((Excel.Worksheet)wb.Worksheets["Sheet1"]).get_Range("D2").Value);
-            d.Fields.Update();
+            Assert.Equal("Beta", ((Excel.Worksheet)xl.Workbooks.Open(book).Worksheets["Sheet1"]).get_Range("D2").Value);
             Assert.Equal("Beta", Field(d, "DOCPROPERTY").Result.Text);
         }
 

@@ -108,10 +108,10 @@ namespace AlteTor.Client.Office
             // (without this, the spreadsheet process hangs around and consumes resources)
             int k = 0;
             IntPtr hWnd = (IntPtr)oxl_.Hwnd;
-            GetWindowThreadProcessId(hWnd, out k);
             System.Diagnostics.Process p = null;
             try
             {
+                GetWindowThreadProcessId(hWnd, out k);
                 p = System.Diagnostics.Process.GetProcessById(k);
                 if (p != null)
                 {

@@ -36,7 +36,8 @@ namespace AlteTor.Client.Office
 
             // Get the Running Object Table
             System.Runtime.InteropServices.ComTypes.IBindCtx bindCtx;
-            CreateBindCtx(0, out bindCtx);
+            try { CreateBindCtx(0, out bindCtx); }
+            catch (DllNotFoundException) { return ret; } // no ole32 (Mono): no running object table, nothing running
             bindCtx.GetRunningObjectTable(out rot);
 
             // Get an enumerator for the Running Object Table
