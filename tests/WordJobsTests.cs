@@ -277,9 +277,10 @@ namespace AlteTor.Tests
             w = Load(" LINK Excel.Sheet.12 C:\\\\d\\\\Book.xlsx Sheet2 \\a \\b ");
             Assert.Equal(("Sheet2", "", "Chart", WordLinkField.wordRenderFormat.wlfBitmap), (w.Sheet, w.ExcelName, w.ExcelType, w.RenderFormat));
 
-            // another class: the third part is a bookmark
+            // another class: the third part is a bookmark, written back as the item
             w = Load(" LINK Word.Document.12 C:\\\\d\\\\Notes.docx Intro \\a \\t ");
             Assert.Equal(("Intro", "", "", "", WordLinkField.wordRenderFormat.wlfText), (w.LinkItem, w.Sheet, w.ExcelName, w.ExcelType, w.RenderFormat));
+            Assert.Equal("Word.Document.12 C:\\\\d\\\\Notes.docx \vIntro", w.FieldCode());
         }
 
         [Fact]

@@ -58,7 +58,7 @@ namespace AlteTor.Client.Office
         private string objectClass;
         /// <summary>
         /// Only filled for links whose class does not start with Excel; it then holds the bookmark
-        /// taken from the fourth token.
+        /// taken from the fourth token, which FieldCode writes back as the item.
         /// </summary>
         private string linkItem = string.Empty;
 
@@ -525,7 +525,8 @@ namespace AlteTor.Client.Office
             // Chart items are written as Sheet![file]Sheet Name, so Sheet1, Book.xlsx and Chart 1
             // give Sheet1![Book.xlsx]Sheet1 Chart 1, which LoadInfo reads back to the same three
             // values. Other items become Sheet!Name, such as Sheet1!R1C1:R5C3, unless the name
-            // already holds a '!'; then it is used whole with apostrophes removed.
+            // already holds a '!'; then it is used whole with apostrophes removed. A link to another
+            // class has its LinkItem as the item.
             switch (ExcelType)
             {
                 case @"Chart":
@@ -541,6 +542,8 @@ namespace AlteTor.Client.Office
                         option2 = string.Format(@"{0}!{1}", Sheet, ExcelName);
                     break;
             }
+            if (LinkItem != string.Empty)
+                option2 = LinkItem;
 
 
             // if there is a space in the filename or sheet name /excelname, 
