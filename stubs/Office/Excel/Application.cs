@@ -1,7 +1,8 @@
 /*
  * Stand-in for the Excel object model: the Application (workbooks, what is active and selected,
  * the calling cell of a worksheet function, Intersect/Union, WorksheetFunction, input boxes and
- * file dialogs answered from queues the host fills), its events, windows and dialogs.
+ * file dialogs answered from queues the host fills), its events, windows and dialogs. The Excels
+ * running are listed, as OLE finds them, for Word's LINK fields.
  */
 using System;
 using System.Collections;
@@ -18,7 +19,9 @@ namespace Microsoft.Office.Interop.Excel
 
     public class _Application
     {
-        internal _Application() { Workbooks = new Workbooks((Application)this); }
+        internal _Application() { Workbooks = new Workbooks((Application)this); Running.Add((Application)this); }
+        /// <summary>The Excels running, as OLE finds them (the running object table): each from its start until Quit.</summary>
+        internal static readonly List<Application> Running = new List<Application>();
 
         public Workbooks Workbooks { get; }
         public Workbook ActiveWorkbook { get; internal set; }
@@ -45,7 +48,7 @@ namespace Microsoft.Office.Interop.Excel
         public WorksheetFunction WorksheetFunction => new WorksheetFunction();
         public Dialogs Dialogs => new Dialogs((Application)this);
         public bool Quitted { get; private set; }
-        public void Quit() { Quitted = true; Workbooks.Items.Clear(); }
+        public void Quit() { Quitted = true; Workbooks.Items.Clear(); Running.Remove((Application)this); }
 
         // Formulas are kept as text: calculating only counts and raises AfterCalculate.
         public int CalculationCount { get; private set; }

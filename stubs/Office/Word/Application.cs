@@ -1,7 +1,7 @@
 /*
  * Stand-in for part of the Word object model: the application, its documents, each document's
  * window, view and selection, and the enums the add-in passes. Documents are kept in memory and
- * read and written as files of DocumentFile's format.
+ * read and written as files of DocumentFile's format. A LINK field's source is read from the stand-in Excel.
  */
 using System;
 using System.Collections;
@@ -37,8 +37,25 @@ namespace Microsoft.Office.Interop.Word
 
     public class Application : _Application
     {
-        /// <summary>Set by the host: gives a LINK field the values of (source file, item), or null; Field.Update shows them.</summary>
-        public static Func<string, string, object[,]> LinkSource;
+        /// <summary>Gives a LINK field the values of (source file, item), or null; Field.Update shows them. A host may set its own.</summary>
+        public static Func<string, string, object[,]> LinkSource = ExcelSource;
+
+        // As Word reads a link through OLE: the item (a reference or name) of the workbook open in a running Excel,
+        // else of the file, opened in an Excel started for the reading; null when it cannot be read.
+        static object[,] ExcelSource(string file, string item)
+        {
+            Excel.Application xl = null;
+            try
+            {
+                string full = Path.GetFullPath(file);
+                var wb = Excel.Application.Running.SelectMany(x => x.Workbooks.Items).FirstOrDefault(w => string.Equals(w.FullName, full, StringComparison.OrdinalIgnoreCase));
+                if (wb == null && File.Exists(full)) wb = (xl = new Excel.Application()).Workbooks.Open(full);
+                var r = wb?.Resolve(item, wb.Active);
+                return r == null ? null : r.Value as object[,] ?? new object[,] { { r.Value } };
+            }
+            catch (Exception) { return null; }
+            finally { xl?.Quit(); }
+        }
     }
 
     public class Documents : IEnumerable
