@@ -146,7 +146,7 @@ namespace OfficeHost
 
         static string Describe(string name, object c) => string.Format("{0,-28} {1,-38} {2,-20} {3}{4}", name ?? "-", Id(c) ?? "-", c.GetType().Name.Replace("ADX", ""),
             c is ADXRibbonControl r ? r.Caption : c is ADXCommandBarControl b ? b.Caption : c is ADXRibbonContextMenu rm ? string.Join(", ", rm.ContextMenuNames)
-            : ((ADXContextMenu)c).CommandBarName, Enabled(c) ? "" : " (disabled)");
+            : ((ADXContextMenu)c).CommandBarName, (c is ADXRibbonComboBox cb ? " = \"" + cb.Text + "\"" : "") + (Enabled(c) ? "" : " (disabled)"));
 
         // Finds a control by field name or Id and does what the user's gesture does to it; Office refuses a disabled one.
         static void Act(string id, Func<object, Action> gesture)

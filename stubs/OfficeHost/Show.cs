@@ -1,8 +1,8 @@
 /*
  * Stand-in for what the user of Office sees and points at: selecting a range, chart or picture in
  * Excel, or a paragraph, field, table cell, bookmark or position in Word; and the screen, printed:
- * cells, names, charts, pivot tables, tables, connections, document text, fields, bookmarks, tables
- * and custom properties.
+ * cells, names, charts, pivot tables, tables, connections, document text, fields, bookmarks, tables,
+ * custom properties and the window's view.
  */
 using System;
 using System.Collections.Generic;
@@ -143,7 +143,7 @@ namespace OfficeHost
             }
         }
 
-        // text | fields | bookmarks | tables | properties | selection
+        // text | fields | bookmarks | tables | properties | selection | view
         static void ShowWord(string what)
         {
             var d = wd.ActiveDocument;
@@ -163,7 +163,8 @@ namespace OfficeHost
                     break;
                 case "properties": Properties(d.CustomDocumentProperties); break;
                 case "selection": Console.WriteLine(wd.Selection.Start + "-" + wd.Selection.End + ": " + Clean(wd.Selection.Range.Text)); break;
-                default: throw new ArgumentException("show text|fields|bookmarks|tables|properties|selection");
+                case "view": Console.WriteLine("FieldShading " + d.ActiveWindow.View.FieldShading + ", ShowFieldCodes " + Text(d.ActiveWindow.View.ShowFieldCodes)); break;
+                default: throw new ArgumentException("show text|fields|bookmarks|tables|properties|selection|view");
             }
         }
     }
