@@ -2,6 +2,8 @@
  * Dialog window for editing one workbook connection. The parameterised constructor builds the XAML
  * tree, loads a highlighting definition from an embedded resource into the command editor, and
  * then makes the view model the DataContext so the name, server and database boxes bind to it.
+ * The command editor's Text does not bind: it is filled from ConnectionInfo.Command here and
+ * copied back to it as it changes.
  * Display shows the window modally and returns the dialog result.
  */
 using ICSharpCode.AvalonEdit.Highlighting;
@@ -39,6 +41,8 @@ namespace AlteTor.Client.Office
                 }
             }
             DataContext = vm;
+            txtCommand.Text = vm.ConnectionInfo.Command;
+            txtCommand.TextChanged += (sender, e) => vm.ConnectionInfo.Command = txtCommand.Text;
         }
 
         public bool? Display()
