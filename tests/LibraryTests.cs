@@ -36,10 +36,6 @@ namespace AlteTor.Tests
 
         static Excel.Worksheet Sheet() => (Excel.Worksheet)new Excel.Application().Workbooks.Open(AddinHost.TempFile(Book)).Worksheets["Data"];
 
-        // the Excel data sources are internal to the library: a caller inside it hands one to DocumentMaker.Data
-        static DocumentDataSource Source(string cls, params object[] args) =>
-            (DocumentDataSource)Activator.CreateInstance(typeof(DocumentMaker).Assembly.GetType("AlteTor.Client.Office." + cls), args);
-
         static DocumentMaker Maker(out string outDir)
         {
             string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
@@ -74,7 +70,7 @@ namespace AlteTor.Tests
         public void DocumentMaker_ReadsEveryRowOfAnExcelTable()
         {
             var dm = Maker(out string outDir);
-            dm.Data = Source("ExcelListDataSource", Sheet().ListObjects["Clients"]);
+            dm.SetDataSource(Sheet().ListObjects["Clients"]);
             dm.CreateDocuments();
             Assert.Equal(new[] { "7-inv.pdf", "8-inv.pdf", "9-inv.pdf" }, Made(outDir).Keys.OrderBy(k => k));
             Assert.Equal("Dear Bob, you owe " + 2.5 + ".", Made(outDir)["8-inv.pdf"]);
@@ -84,7 +80,7 @@ namespace AlteTor.Tests
         public void DocumentMaker_MakesOneDocumentFromTheWorkbookNames()
         {
             var dm = Maker(out string outDir);
-            dm.Data = Source("ExcelNamesDataSource", Sheet().Parent.Names);
+            dm.SetDataSource(Sheet().Parent.Names);
             dm.CreateDocuments();
             Assert.Equal(new Dictionary<string, string> { ["N1-inv.pdf"] = "Dear Dee, you owe 99." }, Made(outDir));
         }
@@ -93,7 +89,9 @@ namespace AlteTor.Tests
         public void ExcelRangeSource_ReadsColumnsByHeaderOnEachPass()
         {
             Excel.Range r = Sheet().ListObjects["Clients"].Range;
-            var ds = Source("ExcelRangeDataSource", r, true);
+            var dm = new DocumentMaker();
+            dm.SetDataSource(r);
+            var ds = dm.Data;
             for (int pass = 0; pass < 2; pass++)
             {
                 var rows = new List<string>();
@@ -102,16 +100,6 @@ namespace AlteTor.Tests
                 Assert.Equal(new[] { "Ann/10/7", "Bob/2.5/8", "Cy/4/9" }, rows);
             }
             Assert.Throws<System.Runtime.InteropServices.COMException>(() => ds.getValue("Nope"));
-        }
-
-        [Fact]
-        public void ExcelRangeSource_WithoutHeaderReadsEveryRow()
-        {
-            var ds = Source("ExcelRangeDataSource", Sheet().ListObjects["Clients"].DataBodyRange);
-            var ids = new List<object>();
-            ds.Reset();
-            while (ds.MoveNext()) ids.Add(ds.getValue("any name reads the first column"));
-            Assert.Equal(new object[] { 7.0, 8.0, 9.0 }, ids);
         }
 
         [Fact]

@@ -42,7 +42,14 @@ namespace AlteTor.Client.Office
  
         public void SetDataSource(object o)
         {
-            this.Data = DocumentDataSource.getDocumentDataSource(o);
+            if (o is Microsoft.Office.Interop.Excel.ListObject)
+                this.Data = new ExcelListDataSource((Microsoft.Office.Interop.Excel.ListObject)o);
+            else if (o is Microsoft.Office.Interop.Excel.Range)
+                this.Data = new ExcelRangeDataSource((Microsoft.Office.Interop.Excel.Range)o, true);
+            else if (o is Microsoft.Office.Interop.Excel.Names)
+                this.Data = new ExcelNamesDataSource((Microsoft.Office.Interop.Excel.Names)o);
+            else
+                this.Data = DocumentDataSource.getDocumentDataSource(o);
         }
 
         public void CreateDocuments()
