@@ -135,6 +135,9 @@ namespace AlteTor.Tests
 
             AddinHost.Click(module, "adxPivotSimplify");
             Assert.False(pt.DisplayFieldCaptions || wb.Windows[1].DisplayGridlines);
+            Excel.Range Cell(string a) => Sheet(wb, "Pivot").Range[a];           // captions hidden: the items move up a row from their DataRange
+            Assert.Equal("Tea North:RowHead South:RowHead", ((Excel.PivotField)pt.get_ColumnFields(1)).safeDataRange().Value
+                + string.Join("", new[] { "A5", "A6" }.Select(a => " " + Cell(a).Value + ":" + ((Excel.Style)Cell(a).Style).Name)));
 
             AddinHost.Click(module, "adxPivotToXml");
             AddinHost.Click(module, "adxPivotToXmlx");                         // saved again: the layout is replaced, not added
@@ -262,6 +265,7 @@ namespace AlteTor.Tests
             XmlElement pv = (XmlElement)pc.LayoutXml(pt, "Share").SelectSingleNode("/layout[@name='Share'][@connection='SalesDb']/pv");
             Assert.Equal("xlPercentOf Region North", string.Join(" ", new[] { "Calculation", "BaseField", "BaseItem" }.Select(a => ((XmlElement)pv.SelectSingleNode("dataFields/dataField")).GetAttribute(a))));
             Assert.Equal("2019 |1", ((XmlElement)pv.SelectSingleNode("pageFields/pageField")).GetAttribute("CurrentPage") + " " + pv.GetAttribute("RowGrand") + "|" + pv.GetAttribute("ColumnGrand"));
+            Assert.Equal("100000000000", ((XmlElement)pv.SelectSingleNode("rowFields/rowField")).GetAttribute("subTotals"));
 
             pc.SaveLayout(pt, "Share");
             pc.SaveLayout(pt, "Totals");

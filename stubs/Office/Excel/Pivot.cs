@@ -4,6 +4,8 @@
  * the sheet cells in tabular form: page fields above, one header row per column field plus one for
  * the field names, one label column per row field, real aggregates (sum, count, average, max, min)
  * of each data field per row/column item combination, and grand totals. No subtotal rows.
+ * With DisplayFieldCaptions off the row of field names and data captions is left out and the rows below it
+ * move up one, while a field's DataRange is still reported where it was, one row below its items (as Excel does).
  */
 using System;
 using System.Collections;
@@ -98,7 +100,8 @@ namespace Microsoft.Office.Interop.Excel
         public bool RowGrand { get => rowGrand; set { rowGrand = value; Layout(); } }
         public bool ColumnGrand { get => columnGrand; set { columnGrand = value; Layout(); } }
         bool rowGrand = true, columnGrand = true;
-        public bool DisplayFieldCaptions { get; set; } = true;
+        public bool DisplayFieldCaptions { get => captions; set { captions = value; Layout(); } }
+        bool captions = true;
         public bool ShowDrillIndicators { get; set; } = true;
         public bool InGridDropZones { get; set; }
         public XlLayoutRowType LayoutRowDefault { get; set; } = XlLayoutRowType.xlCompactRow;
@@ -205,6 +208,7 @@ namespace Microsoft.Office.Interop.Excel
             if (pages.Count > 0 && Dest.R1 - pages.Count - 1 < 1) Dest = new Area(pages.Count + 2, Dest.C1, pages.Count + 2, Dest.C1);
             int top = Dest.R1, left = Dest.C1;
             void Put(int r, int c, object v) => Sheet.CellAt(r, c, true).Value = v;
+            void Caption(int r, int c, object v) { if (captions) Put(r, c, v); }
 
             // page fields filter the records
             var rows = Rows.AsEnumerable();
@@ -233,7 +237,7 @@ namespace Microsoft.Office.Interop.Excel
 
             var rowKeys = Keys(rowF);
             var colKeys = Keys(colF);
-            int labels = Math.Max(rowF.Count, 1), head = colF.Count + 1;
+            int labels = Math.Max(rowF.Count, 1), head = colF.Count + (captions ? 1 : 0);
             var dataCols = colKeys.SelectMany(k => Data.Select(d => (key: k, df: d))).ToList();
             bool grandCol = RowGrand && colF.Count > 0 && Data.Count > 0, grandRow = ColumnGrand && rowF.Count > 0;
             int firstBody = top + head, lastBody = firstBody + rowKeys.Count - 1, firstData = left + labels;
@@ -242,16 +246,16 @@ namespace Microsoft.Office.Interop.Excel
             // header rows: column field names and items, then row field names and data captions
             for (int k = 0; k < colF.Count; k++)
             {
-                Put(top + k, firstData - 1, colF[k].Name);
+                Caption(top + k, firstData - 1, colF[k].Name);
                 colF[k].Areas.Add(new Area(top + k, firstData, top + k, Math.Max(firstData, firstData + dataCols.Count - 1)));
                 for (int j = 0; j < dataCols.Count; j++) Put(top + k, firstData + j, Distinct(colF[k]).FirstOrDefault(v => Key(v) == dataCols[j].key[k]) ?? dataCols[j].key[k]);
             }
             for (int k = 0; k < rowF.Count; k++)
             {
-                Put(top + head - 1, left + k, rowF[k].Name);
+                Caption(top + head - 1, left + k, rowF[k].Name);
                 rowF[k].Areas.Add(new Area(firstBody, left + k, Math.Max(firstBody, lastBody), left + k));
             }
-            for (int j = 0; j < dataCols.Count; j++) Put(top + head - 1, firstData + j, dataCols[j].df.Name);
+            for (int j = 0; j < dataCols.Count; j++) Caption(top + head - 1, firstData + j, dataCols[j].df.Name);
             if (grandCol) for (int d = 0; d < Data.Count; d++) Put(top + head - 1, firstData + dataCols.Count + d, "Total " + Data[d].Name);
 
             // body: labels and aggregates
@@ -279,6 +283,9 @@ namespace Microsoft.Office.Interop.Excel
             for (int k = 0; k < colF.Count; k++)
                 foreach (var g in dataCols.Select((dc, j) => (dc, j)).GroupBy(x => x.dc.key[k]))
                     colF[k].ItemAreas[g.Key] = Runs(g.Select(x => firstData + x.j), false, firstBody, lastBody);
+            if (!captions)
+                foreach (var f in rowF.Concat(colF).Concat(Data))
+                    for (int i = 0; i < f.Areas.Count; i++) f.Areas[i] = new Area(f.Areas[i].R1 + 1, f.Areas[i].C1, f.Areas[i].R2 + 1, f.Areas[i].C2);
 
             int bottom = grandRow ? lastBody + 1 : lastBody;
             tr1 = new Area(top, left, Math.Max(bottom, top + head - 1), Math.Max(lastCol, left + labels - 1));
@@ -324,7 +331,9 @@ namespace Microsoft.Office.Interop.Excel
         string autoSortField;
         public XlLayoutFormType LayoutForm { get; set; } = XlLayoutFormType.xlOutline;
         public bool LayoutBlankLine { get; set; }
-        public dynamic Subtotals { get; } = new PivotSubtotals();
+        /// <summary>Excel's twelve subtotal switches (Automatic, Sum, Count, ...) as the array of booleans Excel gives; C# cannot declare Excel's
+        /// indexed Subtotals(Index) property, so Subtotals[i] = .. sets element i of this array.</summary>
+        public dynamic Subtotals { get; } = new[] { true, false, false, false, false, false, false, false, false, false, false, false };
 
         /// <summary>"(All)" or the item a page field shows; setting it filters the table.</summary>
         public dynamic CurrentPage { get => currentPage; set { currentPage = value is PivotItem pi ? pi.Name : Convert.ToString(value); pt.Layout(); } }
@@ -372,22 +381,6 @@ namespace Microsoft.Office.Interop.Excel
 
         internal Range ItemRange(string key) => ItemAreas.TryGetValue(key, out var a) && a.Count > 0 ? new Range(pt.Sheet, a)
             : throw new COMExceptionStub("Unable to get the DataRange property of the PivotItem class");
-    }
-
-    /// <summary>Excel's twelve subtotal switches, indexed from 1. Automatic (1) on turns the others off; any other on turns Automatic off.</summary>
-    public class PivotSubtotals : IEnumerable
-    {
-        readonly bool[] on = { true, false, false, false, false, false, false, false, false, false, false, false };
-        public bool this[int Index]
-        {
-            get => on[Index - 1];
-            set
-            {
-                if (value && Index == 1) System.Array.Clear(on, 0, 12); else if (value) on[0] = false;
-                on[Index - 1] = value;
-            }
-        }
-        public IEnumerator GetEnumerator() => on.GetEnumerator();
     }
 
     public class PivotItems : IEnumerable
