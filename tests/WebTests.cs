@@ -40,11 +40,11 @@ namespace AlteTor.Tests
         [Fact]
         public void Sms_SendsThroughTheGatewayAlsoAsRenderer()
         {
-            SMSResponse sent = Gateway().Send(new StandardMessage { To = "61412345678", Body = "Meeting at 10" });
+            SMSResponse sent = Gateway().Send(new StandardMessage { To = "61412345678", Body = "Meeting at 10 & 50% +1" });
             ((IMessageRenderer)Gateway()).RenderMessage(new StandardMessage { To = "61400000001", Body = new string('x', 200) });
             Assert.Equal("61412345678", sent.To);
             Assert.Equal(sent.MsgID, (string)server.Sent[0].Attribute("id"));
-            Assert.Equal(new[] { "Meeting at 10", new string('x', 200) }, server.Sent.Select(m => m.Value));
+            Assert.Equal(new[] { "Meeting at 10 & 50% +1", new string('x', 200) }, server.Sent.Select(m => m.Value));
         }
 
         [Fact]

@@ -84,7 +84,7 @@ namespace WebServer
                 if (!IPAddress.IsLoopback(c.Request.RemoteEndPoint.Address)) { resp.Abort(); return; }
                 string body = new StreamReader(c.Request.InputStream, Encoding.UTF8).ReadToEnd();
                 string path = c.Request.Url.AbsolutePath, action = c.Request.Headers["SOAPAction"];
-                if (path == "/xml/xml") Sms(body, resp);
+                if (path == "/xml/xml") Sms(Form(body)["data"].FirstOrDefault(), resp);
                 else if (path == "/currency/average") Fx(Form(body), resp);
                 else if (path.StartsWith("/indexes/p-ali")) AirlineIndex(path, resp);
                 else if (path.EndsWith("/reportserver", StringComparison.OrdinalIgnoreCase)) Report(c.Request.Url.Query, body, resp);
@@ -113,10 +113,10 @@ namespace WebServer
 
         string[][] Table(string file) => File.ReadLines(Path.Combine(data, file)).Select(l => l.Split(',')).ToArray();
 
-        // the gateway: body "data=<clickAPI><sendMsg>…", taken as sent (ClickatellApiXML does not URL-encode it)
-        void Sms(string body, HttpListenerResponse resp)
+        // the gateway: the form's data value (decoded, as a real gateway reads it) is "<clickAPI><sendMsg>…"
+        void Sms(string data, HttpListenerResponse resp)
         {
-            XElement msg = XElement.Parse(body.Substring(body.IndexOf('=') + 1)).Element("sendMsg"), account = config.Element("gateway");
+            XElement msg = XElement.Parse(data).Element("sendMsg"), account = config.Element("gateway");
             string to = (string)msg.Element("to"), text = (string)msg.Element("text") ?? "", fault = null;
             int parts = (int?)msg.Element("concat") ?? 1;
             if (new[] { "api_id", "user", "password" }.Any(n => (string)msg.Element(n) != (string)account.Attribute(n)))

@@ -26,7 +26,7 @@ namespace AlteTor.Comms.SMS {
             String url = string.Format("http://api.clickatell.com/xml/xml");
             StringBuilder msgData = new StringBuilder();
             msgData.Append("data=");
-            msgData.Append(msgxml);
+            msgData.Append(WebUtility.UrlEncode(msgxml));
             byte[] bytes = System.Text.Encoding.UTF8.GetBytes(msgData.ToString());
             HttpWebRequest req = WebRequest.Create(url) as HttpWebRequest;
             req.Method = "POST";
