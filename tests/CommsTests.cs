@@ -46,6 +46,7 @@ namespace AlteTor.Tests
         [InlineData("+44 (20) 7946-0000", "AU", "442079460000")]
         [InlineData("61412345678", "AU", "61412345678")]
         [InlineData("06 123 4567", "AT", "4361234567")]
+        [InlineData("020 7946 0000", "GB", "442079460000")]
         public void CleanPhoneNumber_AddsTheCountryPrefix(string raw, string country, string expected)
         {
             Assert.Equal(expected, new StandardMessage().CleanPhoneNumber(raw, country));
