@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Xml;
 using AlteTor.Scholar.AirData;
 using Xunit;
@@ -31,6 +32,10 @@ namespace AlteTor.Tests
             Assert.Equal("XK7Q2B", qf.GetAttribute("confirmation_number"));
             Assert.Equal("2027-01-04T19:05", qf.GetAttribute("departure_date"));
             Assert.Equal("2027-01-09", ((XmlElement)flights[1]).GetAttribute("departure_date"));
+            // tripView.scrapeExpense (its WebBrowser shows nothing under Mono) reads a traveller option's text as its NextSibling
+            var pax = new HtmlAgilityPack.HtmlDocument();
+            pax.LoadHtml("<select id=\"selPax\"><option value=\"?p=1\">Smith, John<option value=\"?p=2\">Smith, Jane</select>");
+            Assert.Equal("Smith, John|Smith, Jane", string.Join("|", pax.DocumentNode.SelectNodes("//select[@id=\"selPax\"]/option").Select(o => o.NextSibling?.InnerText)));
         }
 
         [Fact]
