@@ -331,9 +331,10 @@ namespace Microsoft.Office.Interop.Excel
         string autoSortField;
         public XlLayoutFormType LayoutForm { get; set; } = XlLayoutFormType.xlOutline;
         public bool LayoutBlankLine { get; set; }
-        /// <summary>Excel's twelve subtotal switches (Automatic, Sum, Count, ...) as the array of booleans Excel gives; C# cannot declare Excel's
-        /// indexed Subtotals(Index) property, so Subtotals[i] = .. sets element i of this array.</summary>
-        public dynamic Subtotals { get; } = new[] { true, false, false, false, false, false, false, false, false, false, false, false };
+        /// <summary>Excel's twelve subtotal switches (Automatic, Sum, Count, ...): the array of booleans Excel gives, indexed from 1 as its
+        /// SAFEARRAY is; C# cannot declare Excel's indexed Subtotals(Index) property, so Subtotals[i] = .. sets switch i.</summary>
+        public dynamic Subtotals { get; } = NewSubtotals();
+        static System.Array NewSubtotals() { var on = System.Array.CreateInstance(typeof(bool), new[] { 12 }, new[] { 1 }); on.SetValue(true, 1); return on; }
 
         /// <summary>"(All)" or the item a page field shows; setting it filters the table.</summary>
         public dynamic CurrentPage { get => currentPage; set { currentPage = value is PivotItem pi ? pi.Name : Convert.ToString(value); pt.Layout(); } }
