@@ -119,6 +119,7 @@ namespace AlteTor.Tests
             Assert.Equal("[x]", f.strXquote("x", "["));
             Assert.Equal("North;South;North;East", f.strXJoin(ws.get_Range("A1:A4"), ";"));
             Assert.Equal("Ann,Cy", f.strXJoinIf(ws.get_Range("A1:A4"), "North", ws.get_Range("C1:C4")));
+            Assert.Equal("Ann;Cy", f.strXJoinIf(ws.get_Range("A1:A4"), ws.get_Range("A3"), ws.get_Range("C1:C4"), ";"));
             Assert.Equal("", f.strXJoinIf(ws.get_Range("A1:A4"), "North", ws.get_Range("C1:C3")));
             Assert.Equal("2,'O''Neil',NULL,NULL", f.strXsql(ws.get_Range("B4:C5")));
             Assert.Equal("three apples", f.strXToWords(3, ws.get_Range("E1:E3"), 10));

@@ -96,6 +96,9 @@ namespace AllaRix
                 return string.Empty;
             if (r.Columns.Count != joinRange.Columns.Count)
                 return string.Empty;
+            Range m = match as Range;
+            if (m != null)
+                match = m.Value;
 
             bool fFirst = true;
             for (int c = 1; c <= r.Columns.Count; c++)
