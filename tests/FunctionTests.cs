@@ -146,6 +146,7 @@ namespace AlteTor.Tests
 
             Assert.Equal(new object[,] { { 7.0 }, { 5.0 } }, f.RangeTrimA(ws.get_Range("A1:C4"), 1, 1, 2, 1));
             Assert.Equal("2,2,2,2", At(f.RangeTrim(ws.get_Range("A1:C4"), 1, 1, 2)));
+            Assert.Equal("3,1,2,3", At(f.RangeTrim(ws.get_Range("A2:C4"), 1, 0, 4)));
             app.Caller = ws.get_Range("J1:L3");
             Assert.Equal(new object[,] { { "North", 10.0, "" }, { "South", 7.0, "" }, { "", "", "" } }, f.Pad(ws.get_Range("A1:B2")));
             Assert.True(f.intersects(ws.get_Range("A1:B4"), ws.get_Range("B2:C9"), ws.get_Range("A3:D3")));

@@ -189,7 +189,7 @@ namespace AllaRix
                 srcWidth = width + offsetLeft;
 
             // this is the sub-range we're going to extract
-            Range rng = r.get_Resize(height, width).get_Offset(offsetTop, offsetLeft);
+            Range rng = r.get_Resize(srcHeight - offsetTop, srcWidth - offsetLeft).get_Offset(offsetTop, offsetLeft);
 
             return rng;
         }
