@@ -201,6 +201,7 @@ namespace AlteTor.Tests
             Assert.Equal(AddinExpress.MSO.ADXxlCVError.xlErrNA, f.pivotItems(data.get_Range("A1"), "Region"));
 
             Assert.Equal("North|South|North|East|West", f.Join(data.get_Range("A2:A8")));
+            Assert.Equal("North, South", f.Join(data.get_Range("A2:A3"), ", "));
             Assert.Equal(At(pt.TableRange1), At(f.PVTableRange1(inPivot)));
             Assert.Equal(At(pt.TableRange2), At(f.PVTableRange2(inPivot)));
             Assert.Null(f.PVTableRange1(ws.get_Range("Z99")));

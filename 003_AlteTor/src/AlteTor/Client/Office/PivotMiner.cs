@@ -161,8 +161,8 @@ namespace AlteTor.Client.Office
                 }
             }
             string res =  sb.ToString();
-            if(res.Length >1)
-                res = res.Substring(1);
+            if(res.Length > 0)
+                res = res.Substring(sep.Length);
             return res;
         }
 
