@@ -316,6 +316,7 @@ namespace AlteTor.Tests
             var f = new MapFunctions();
             Assert.Equal("<Font Name=\"Arial\" Size=\"12pt\" Color=\"#996633\" Bold=\"true\" />", f.FontInfo(ws.get_Range("E1")));
             Assert.Equal("<Fill Color=\"Lime\" Alpha=\"40\"/>", f.FillInfo(ws.get_Range("E2")));
+            Assert.Equal("<Fill Color=\"#FF0000\" Alpha=\"50\"/>", f.FillInfoValues("#FF0000", 50));
             Assert.Equal("<Border Width=\"1pt\" Color=\"Blue\"/>", f.BorderInfo(ws.get_Range("E2")));
             Assert.Equal("", f.BorderInfo(ws.get_Range("E1")));
             string colors = f.Colors("Optimal", 3, "", ws.get_Range("G1:G2"), ws.get_Range("F1:F2"));

@@ -695,8 +695,8 @@ namespace AlteTor.Client.Office
         /// </summary>
         public string FillInfoValues(string htmlcolor, int alpha = -1)
         {
-            if (alpha == -1) return string.Format("<Fill {0}/>", htmlcolor);
-            else return string.Format("<Fill {0} {1}/>", htmlcolor, alpha);
+            if (alpha == -1) return string.Format("<Fill Color=\"{0}\"/>", htmlcolor);
+            else return string.Format("<Fill Color=\"{0}\" Alpha=\"{1}\"/>", htmlcolor, alpha);
         }
 #endregion
 #region Custom Worksheet Function( FontInfo) 
