@@ -344,6 +344,8 @@ namespace AlteTor.Tests
             Assert.Equal(1, x.SelectNodes("/MapDefinition/CountryLayer/Data").Count);
             Assert.Null(x.SelectSingleNode("/MapDefinition/CountryLayer/Data/v[@c='DE']"));
             Assert.Equal("7", x.SelectSingleNode("/MapDefinition/CountryLayer/Data/v[@c='IT']").InnerText);
+            x.LoadXml(f.mapFromTemplate(f.mapFromTemplate(made, "", "<Data><v d=\"N\">4</v></Data>"), "<Data/>"));
+            Assert.Equal("4", x.SelectSingleNode("/MapDefinition/DistrictLayer/Data/v[@d='N']").InnerText);
         }
     }
 }

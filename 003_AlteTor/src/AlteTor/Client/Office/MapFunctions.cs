@@ -943,11 +943,11 @@ namespace AlteTor.Client.Office
         {
             system.Xml.XmlDocument xm = new system.Xml.XmlDocument();
             xm.LoadXml(template);
-            if (countrydata.Length > 0)
+            if (countrydata.Length > 0 || districtdata.Length > 0)
             {
                system.Xml.XmlNode x = xm.SelectSingleNode("/MapDefinition/CountryLayer");
                 system.Xml.XmlElement xe;
-               if (x != null)
+               if (x != null && countrydata.Length > 0)
                {
                   xe = x as system.Xml.XmlElement;
                    x= xe.SelectSingleNode("Data");
@@ -955,7 +955,7 @@ namespace AlteTor.Client.Office
                    xe.InnerXml += countrydata;
                }
                x = xm.SelectSingleNode("/MapDefinition/DistrictLayer");
-               if (x != null)
+               if (x != null && districtdata.Length > 0)
                {
                    xe = x as system.Xml.XmlElement;
                    x =  xe.SelectSingleNode("Data");
