@@ -302,6 +302,7 @@ namespace AlteTor.Tests
             Assert.Equal("<Places><P n=\"Paris\"  c=\"FR\">3</P><P n=\"Lyon\"  c=\"FR\"/></Places>", f.placesVLookupData(ws.get_Range("H1:J2"), 1, 2, 0, 3, 0, true));
             Assert.Equal("<Data><v c=\"FR\" d=\"N\">4</v><v c=\"FR\" d=\"S\">6</v><v c=\"DE\" d=\"N\">5</v></Data>",
                 f.mapListData(ws.get_Range("B11"), "Amount", "countryCode", "district"));
+            Assert.Equal("<Data><v t=\"N\">4</v><v t=\"S\">6</v><v t=\"N\">5</v></Data>", f.mapListData(ws.get_Range("B11"), "Amount", "", "", "district"));
             Assert.Equal("<Data><v c=\"DE\">5</v><v c=\"FR\">10</v></Data>", f.mapPivotData("Amount", pt.TableRange1.Cells[2, 1]));
             Assert.Equal("<Data><v c=\"DE\" d=\"N\">5</v><v c=\"FR\" d=\"N\">4</v><v c=\"FR\" d=\"S\">6</v></Data>",
                 f.mapPivotData("Amount", pt.TableRange1.Cells[2, 1], true, "countryCode", "district"));

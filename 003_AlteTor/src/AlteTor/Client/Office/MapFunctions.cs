@@ -159,6 +159,7 @@ namespace AlteTor.Client.Office
             int valcol = lo.ListColumns[ValueColumnName].Index;
             int ctrycol = CountryColumnName == string.Empty ? 0 : lo.ListColumns[CountryColumnName].Index;
             int dictcol = DistrictColumnName == string.Empty ? 0 : lo.ListColumns[DistrictColumnName].Index;
+            int textcol = TextColumnName == string.Empty ? 0 : lo.ListColumns[TextColumnName].Index;
             Excel.Range colrange = lo.DataBodyRange;
             if (colrange == null) return xml;
             StringBuilder dataset = new StringBuilder();
@@ -171,7 +172,9 @@ namespace AlteTor.Client.Office
                 int v = Convert.ToInt32(r.Cells[1, valcol].Value);
                 if (ctrycol > 0) countrystr = string.Format(" c=\"{0}\"", (string)r.Cells[1, ctrycol].Value);
                 if (dictcol > 0) districtstr = string.Format(" d=\"{0}\"", (string)r.Cells[1, dictcol].Value);
-                if (v!= 0 || !IgnoreZero)dataset.Append(string.Format("<v{0}{1}>{2}</v>", countrystr, districtstr, v));    
+                string textstr = textcol > 0 ? Convert.ToString(r.Cells[1, textcol].Value) : string.Empty;
+                if (textstr != null && textstr != string.Empty) textstr = string.Format(" t=\"{0}\"", textstr);
+                if (v!= 0 || !IgnoreZero)dataset.Append(string.Format("<v{0}{1}{2}>{3}</v>", countrystr, districtstr, textstr, v));    
 
             }
 
