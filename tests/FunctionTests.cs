@@ -119,6 +119,7 @@ namespace AlteTor.Tests
             Assert.Equal("[x]", f.strXquote("x", "["));
             Assert.Equal("North;South;North;East", f.strXJoin(ws.get_Range("A1:A4"), ";"));
             Assert.Equal("Ann,Cy", f.strXJoinIf(ws.get_Range("A1:A4"), "North", ws.get_Range("C1:C4")));
+            Assert.Equal("Ann;Cy", f.strXJoinIf(ws.get_Range("A1:A4"), ws.get_Range("A3"), ws.get_Range("C1:C4"), ";"));
             Assert.Equal("", f.strXJoinIf(ws.get_Range("A1:A4"), "North", ws.get_Range("C1:C3")));
             Assert.Equal("2,'O''Neil',NULL,NULL", f.strXsql(ws.get_Range("B4:C5")));
             Assert.Equal("three apples", f.strXToWords(3, ws.get_Range("E1:E3"), 10));
@@ -145,6 +146,7 @@ namespace AlteTor.Tests
 
             Assert.Equal(new object[,] { { 7.0 }, { 5.0 } }, f.RangeTrimA(ws.get_Range("A1:C4"), 1, 1, 2, 1));
             Assert.Equal("2,2,2,2", At(f.RangeTrim(ws.get_Range("A1:C4"), 1, 1, 2)));
+            Assert.Equal("3,1,2,3", At(f.RangeTrim(ws.get_Range("A2:C4"), 1, 0, 4)));
             app.Caller = ws.get_Range("J1:L3");
             Assert.Equal(new object[,] { { "North", 10.0, "" }, { "South", 7.0, "" }, { "", "", "" } }, f.Pad(ws.get_Range("A1:B2")));
             Assert.True(f.intersects(ws.get_Range("A1:B4"), ws.get_Range("B2:C9"), ws.get_Range("A3:D3")));
@@ -199,6 +201,7 @@ namespace AlteTor.Tests
             Assert.Equal(AddinExpress.MSO.ADXxlCVError.xlErrNA, f.pivotItems(data.get_Range("A1"), "Region"));
 
             Assert.Equal("North|South|North|East|West", f.Join(data.get_Range("A2:A8")));
+            Assert.Equal("North, South", f.Join(data.get_Range("A2:A3"), ", "));
             Assert.Equal(At(pt.TableRange1), At(f.PVTableRange1(inPivot)));
             Assert.Equal(At(pt.TableRange2), At(f.PVTableRange2(inPivot)));
             Assert.Null(f.PVTableRange1(ws.get_Range("Z99")));
@@ -299,6 +302,7 @@ namespace AlteTor.Tests
             Assert.Equal("<Places><P n=\"Paris\"  c=\"FR\">3</P><P n=\"Lyon\"  c=\"FR\"/></Places>", f.placesVLookupData(ws.get_Range("H1:J2"), 1, 2, 0, 3, 0, true));
             Assert.Equal("<Data><v c=\"FR\" d=\"N\">4</v><v c=\"FR\" d=\"S\">6</v><v c=\"DE\" d=\"N\">5</v></Data>",
                 f.mapListData(ws.get_Range("B11"), "Amount", "countryCode", "district"));
+            Assert.Equal("<Data><v t=\"N\">4</v><v t=\"S\">6</v><v t=\"N\">5</v></Data>", f.mapListData(ws.get_Range("B11"), "Amount", "", "", "district"));
             Assert.Equal("<Data><v c=\"DE\">5</v><v c=\"FR\">10</v></Data>", f.mapPivotData("Amount", pt.TableRange1.Cells[2, 1]));
             Assert.Equal("<Data><v c=\"DE\" d=\"N\">5</v><v c=\"FR\" d=\"N\">4</v><v c=\"FR\" d=\"S\">6</v></Data>",
                 f.mapPivotData("Amount", pt.TableRange1.Cells[2, 1], true, "countryCode", "district"));
@@ -313,6 +317,7 @@ namespace AlteTor.Tests
             var f = new MapFunctions();
             Assert.Equal("<Font Name=\"Arial\" Size=\"12pt\" Color=\"#996633\" Bold=\"true\" />", f.FontInfo(ws.get_Range("E1")));
             Assert.Equal("<Fill Color=\"Lime\" Alpha=\"40\"/>", f.FillInfo(ws.get_Range("E2")));
+            Assert.Equal("<Fill Color=\"#FF0000\" Alpha=\"50\"/>", f.FillInfoValues("#FF0000", 50));
             Assert.Equal("<Border Width=\"1pt\" Color=\"Blue\"/>", f.BorderInfo(ws.get_Range("E2")));
             Assert.Equal("", f.BorderInfo(ws.get_Range("E1")));
             string colors = f.Colors("Optimal", 3, "", ws.get_Range("G1:G2"), ws.get_Range("F1:F2"));
@@ -340,6 +345,8 @@ namespace AlteTor.Tests
             Assert.Equal(1, x.SelectNodes("/MapDefinition/CountryLayer/Data").Count);
             Assert.Null(x.SelectSingleNode("/MapDefinition/CountryLayer/Data/v[@c='DE']"));
             Assert.Equal("7", x.SelectSingleNode("/MapDefinition/CountryLayer/Data/v[@c='IT']").InnerText);
+            x.LoadXml(f.mapFromTemplate(f.mapFromTemplate(made, "", "<Data><v d=\"N\">4</v></Data>"), "<Data/>"));
+            Assert.Equal("4", x.SelectSingleNode("/MapDefinition/DistrictLayer/Data/v[@d='N']").InnerText);
         }
     }
 }
