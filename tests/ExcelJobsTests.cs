@@ -6,7 +6,7 @@ using Excel = Microsoft.Office.Interop.Excel;
 using Word = Microsoft.Office.Interop.Word;
 using Xunit;
 
-// AddinModule.CurrentInstance and Word.Application.LinkSource are static: test classes take turns
+// AddinModule.CurrentInstance is static: test classes take turns
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace AlteTor.Tests
@@ -54,20 +54,7 @@ namespace AlteTor.Tests
         static Excel.Worksheet Sheet(Excel.Workbook wb, string name) => (Excel.Worksheet)wb.Worksheets[name];
 
         // a Word document to send to, its LINK fields showing the values the stand-in Excel holds
-        static Word.Document Doc(Excel.Application xl)
-        {
-            Word.Application.LinkSource = (file, item) =>
-            {
-                try
-                {
-                    var wb = xl.Workbooks.Cast<Excel.Workbook>().First(w => w.FullName == file);
-                    var r = Sheet(wb, item.Split('!')[0]).get_Range(item.Split('!')[1]);
-                    return r.Value as object[,] ?? new object[,] { { r.Value } };
-                }
-                catch (Exception) { return null; } // Word keeps the last result of a link it cannot read
-            };
-            return new Word.Application().Documents.Add();
-        }
+        static Word.Document Doc() => new Word.Application().Documents.Add();
 
         static Word.Field Last(Word.Document d) => d.Fields[d.Fields.Count];
         static string Code(Word.Field f) => System.Text.RegularExpressions.Regex.Replace(f.Code.Text, @"\s+", " ");
@@ -76,7 +63,7 @@ namespace AlteTor.Tests
         public void X1_SendToWord_LinksCellRangePivotChartAndPicture()
         {
             var (app, module, wb) = Open();
-            var doc = Doc(app);
+            var doc = Doc();
             var data = Sheet(wb, "Data");
             app.Functions["PVTableRange1"] = a => new PivotMiner().PVTableRange1((Excel.Range)a[0]);
             string path = wb.FullName;
@@ -115,7 +102,7 @@ namespace AlteTor.Tests
         public void X2_SendBookmark_BookmarksTheNewField()
         {
             var (app, module, wb) = Open();
-            var doc = Doc(app);
+            var doc = Doc();
             Sheet(wb, "Data").get_Range("C3").Select();
             new SendToWord(app) { TargetDocument = doc }.SendBookmark();
             ((Excel.ChartObject)Sheet(wb, "Data").ChartObjects("Chart 1")).Activate();
@@ -132,7 +119,7 @@ namespace AlteTor.Tests
         public void X3_SendTable_WithAndWithoutHeaders()
         {
             var (app, module, wb) = Open();
-            var doc = Doc(app);
+            var doc = Doc();
             var lo = (Excel.ListObject)Sheet(wb, "Data").ListObjects["Table_Parts"];
             new SendToWord(lo) { TargetDocument = doc, IncludeListHeaders = true }.Send();
             Assert.Contains(" Data!Table_Parts_Hdr \\h \\f 4", Code(Last(doc)));
@@ -323,7 +310,7 @@ namespace AlteTor.Tests
         public void SendToWord_NamesACellOnceAndCountsOn()
         {
             var (app, module, wb) = Open();
-            var doc = Doc(app);
+            var doc = Doc();
             var data = Sheet(wb, "Data");
             data.Names.Add("LinkedRange9", data.get_Range("A4"));
             new SendToWord(data.get_Range("C2")) { TargetDocument = doc }.Send();

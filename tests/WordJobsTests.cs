@@ -10,7 +10,7 @@ using Xunit;
 namespace AlteTor.Tests
 {
     // Word add-in jobs W1-W9 (JOBS.md) on a document of links to a stand-in Excel workbook. AddinModule.CurrentInstance
-    // and Application.LinkSource are static: these tests run in AddinTests' collection, one at a time with it.
+    // is static: these tests run in AddinTests' collection, one at a time with it.
     [Collection("Test collection for AlteTor.Tests.AddinTests")]
     public class WordJobsTests
     {
@@ -34,22 +34,14 @@ namespace AlteTor.Tests
   <header index=""1""><fb/> LINK Excel.Sheet.12 ""BOOK"" ""Sheet1!Title"" \a \t <fs/>old<fe/><p/></header>
 </document>";
 
-        static readonly string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
-        static readonly string book = Path.Combine(dir, "Book.xml");
+        readonly string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
+        readonly string book;
         readonly Excel.Application xl = new Excel.Application();
         Word.Application app = new Word.Application();
 
         public WordJobsTests()
         {
-            File.WriteAllText(book, Book);
-            // Word shows a LINK field's values from the workbook the stand-in Excel opens; a missing file gives none
-            Word.Application.LinkSource = (file, item) =>
-            {
-                if (!File.Exists(file)) return null;
-                var p = item.Split('!');
-                object v = ((Excel.Worksheet)xl.Workbooks.Open(file).Worksheets[p[0]]).get_Range(p[1]).Value;
-                return v as object[,] ?? new object[,] { { v } };
-            };
+            File.WriteAllText(book = Path.Combine(dir, "Book.xml"), Book); // each test its own workbook: Word reads its LINK fields from it
         }
 
         Word.Document Open(string linked = null)
