@@ -32,6 +32,8 @@ namespace AlteTor.Tests
             Assert.Equal("XK7Q2B", qf.GetAttribute("confirmation_number"));
             Assert.Equal("2027-01-04T19:05", qf.GetAttribute("departure_date"));
             Assert.Equal("2027-01-09", ((XmlElement)flights[1]).GetAttribute("departure_date"));
+            var qf1401 = (XmlElement)Scrape(Page.Replace("401", "1401").Replace(" class=\"infoPrintBorder\"", "")).SelectSingleNode("//Flight");
+            Assert.Equal("Qantas Airways XK7Q2B", qf1401.GetAttribute("carrier_name") + " " + qf1401.GetAttribute("confirmation_number"));
             // tripView.scrapeExpense (its WebBrowser shows nothing under Mono) reads a traveller option's text as its NextSibling
             var pax = new HtmlAgilityPack.HtmlDocument();
             pax.LoadHtml("<select id=\"selPax\"><option value=\"?p=1\">Smith, John<option value=\"?p=2\">Smith, Jane</select>");
@@ -43,6 +45,7 @@ namespace AlteTor.Tests
         {
             Assert.Equal("true", Scrape("<html><script language=\"javascript\">var x = 1;</script></html>")
                 .SelectSingleNode("//Flights/@notFound")?.Value);
+            Assert.Equal("true", Scrape("<html><body>No itinerary</body></html>").SelectSingleNode("//Flights/@notFound")?.Value);
             Assert.Equal("true", Scrape(Page.Substring(0, Page.IndexOf("<div>")) + "</body></html>")
                 .SelectSingleNode("//Flights/@detailNotFound")?.Value);
         }

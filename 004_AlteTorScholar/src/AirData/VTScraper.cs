@@ -14,7 +14,7 @@ namespace AlteTor.Scholar.AirData
 		{
 			HtmlNodeCollection scripts = html.DocumentNode.SelectNodes( @"//script[@language=""javascript""]");
 
-			foreach (HtmlNode s in scripts.Nodes())
+			foreach (HtmlNode s in scripts?.Nodes() ?? Enumerable.Empty<HtmlNode>())
 			{
 				string ss = s.InnerText;
 				if (ss.Contains("sojern_data = {"))
@@ -70,7 +70,7 @@ namespace AlteTor.Scholar.AirData
 
 
 			scripts = html.DocumentNode.SelectNodes(@"//table[@class=""infoPrintBorder""]");
-			foreach (HtmlNode nn in scripts)
+			foreach (HtmlNode nn in scripts ?? Enumerable.Empty<HtmlNode>())
 			{
 				System.Console.Write(nn.InnerText);
 			}
@@ -115,7 +115,7 @@ namespace AlteTor.Scholar.AirData
 						int cname = "[ Flight ]".Length;
 						string carrier_name = line.Substring(cname, leg - cname).Trim();
 						string carrier_code = line.Substring(leg + 1, 2);
-						string flight_number = line.Substring(fnum + 1, 3).Trim();
+						string flight_number = line.Substring(fnum + 1).Trim().Split(' ')[0];
 
 						xflight = (System.Xml.XmlElement)XmlResult.SelectSingleNode(
 						   string.Format("//Flight[@carrier_code=\"{0}\" and @flight_number=\"{1}\"]", carrier_code, flight_number));
