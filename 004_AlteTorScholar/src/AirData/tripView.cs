@@ -106,9 +106,10 @@ namespace AlteTor.Scholar.AirData
             o_html.LoadHtml(webBrowser1.DocumentText);
 
             HtmlNodeCollection expenseLinks = o_html.DocumentNode.SelectNodes(@"//select[@id=""selPax""]/option");
-            foreach (HtmlNode link in expenseLinks.Nodes())
+            foreach (HtmlNode link in expenseLinks)
             {
-                webBrowser1.Navigate(link.GetAttributeValue("value", ""));
+                webBrowser1.Navigate(string.Format(@"https://www.viewtrip.com/Expense.aspx{0}", 
+                    HtmlEntity.DeEntitize(link.GetAttributeValue("value", ""))));
                 return;
             }
         }
@@ -146,6 +147,7 @@ namespace AlteTor.Scholar.AirData
                             return false;
                         }
                     }
+                return false;
             }
             HtmlNode n = expenseTable;
             while (n.ChildNodes.Count == 1)
