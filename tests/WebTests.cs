@@ -129,6 +129,15 @@ namespace AlteTor.Tests
             var byIata = XElement.Parse(new AirlineData().readbyIata("Q"));
             Assert.Equal("QF/QFA/Qantas QR/QTR/Qatar Airways", string.Join(" ", byIata.Elements("A").Select(a => $"{a.Element("iata").Value}/{a.Element("icao").Value}/{a.Element("n").Value}")));
             Assert.Equal(new[] { "AAL", "AFR", "ANZ" }, XElement.Parse(new AirportData().readbyIcao("A")).Descendants("icao").Select(e => e.Value));
+            string data = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "airdata")).FullName;
+            File.WriteAllText(Path.Combine(data, "server.xml"), "<server/>");
+            File.WriteAllText(Path.Combine(data, "airlines.csv"), "icao,iata,awb,name,country\nBWA,BW,106,Caribbean Airlines,Trinidad & Tobago");
+            using (var tt = new Server(Server.FreePort(), data))
+            {
+                WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:" + tt.Port);
+                Assert.Equal("Trinidad & Tobago", XElement.Parse(new AirlineData().readbyIata("B")).Element("A").Element("c").Value);
+                Assert.Equal("Trinidad & Tobago", XElement.Parse(new AirportData().readbyIcao("B")).Element("A").Element("c").Value);
+            }
         }
     }
 }

@@ -45,7 +45,7 @@ namespace AlteTor.Scholar.AirData
             string xmlText = string.Empty;
 
             int index = 0;
-            foreach (HtmlNode child in table.SelectNodes("//tr[td]"))
+            foreach (HtmlNode child in table.SelectNodes(".//tr[td]"))
                 xmlText += extractRowResults(child, 1, index++);
             xmlText = t("Airlines", xmlText);
 
@@ -56,9 +56,9 @@ namespace AlteTor.Scholar.AirData
         {
             string oicao = ochild.ChildNodes[0].InnerText.Trim();
             string oiata = ochild.ChildNodes[1].InnerText.Trim();
-            string aname = HtmlEntity.DeEntitize(ochild.ChildNodes[2].InnerText).Trim();
-            string nname = HtmlEntity.DeEntitize(ochild.ChildNodes[3].InnerText).Trim();
-            string apcountry = HtmlEntity.DeEntitize(ochild.ChildNodes[4].InnerText).Trim();
+            string aname = System.Security.SecurityElement.Escape(HtmlEntity.DeEntitize(ochild.ChildNodes[2].InnerText).Trim());
+            string nname = System.Security.SecurityElement.Escape(HtmlEntity.DeEntitize(ochild.ChildNodes[3].InnerText).Trim());
+            string apcountry = System.Security.SecurityElement.Escape(HtmlEntity.DeEntitize(ochild.ChildNodes[4].InnerText).Trim());
 
             return t("A", string.Format("<Ix>{5}.{6}</Ix><icao>{0}</icao><iata>{1}</iata><awb>{2}</awb><n>{3}</n><c>{4}</c>",
                 oicao, oiata, aname, nname, apcountry, page, index));
