@@ -115,7 +115,7 @@ namespace AlteTor.Scholar.FXRate
 
             HtmlNodeCollection result = html.DocumentNode.SelectNodes("//pre");
 
-            foreach (var node in result)
+            foreach (var node in result ?? Enumerable.Empty<HtmlNode>())
             {
                 string s = node.InnerText;
                 char[] rn = new char[] { '\r', '\n' };
