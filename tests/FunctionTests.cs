@@ -103,6 +103,14 @@ namespace AlteTor.Tests
 
         static string At(Excel.Range r) => $"{r.Row},{r.Column},{r.Rows.Count},{r.Columns.Count}";
 
+        // runs f as for a user whose culture writes numbers with a decimal comma
+        static T Comma<T>(System.Func<T> f)
+        {
+            var was = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try { return f(); } finally { System.Threading.Thread.CurrentThread.CurrentCulture = was; }
+        }
+
         static Excel.PivotTable Ledger(out Excel.Worksheet ws)
         {
             ws = Open(LedgerBook, "P", out _);
@@ -122,6 +130,10 @@ namespace AlteTor.Tests
             Assert.Equal("Ann;Cy", f.strXJoinIf(ws.get_Range("A1:A4"), ws.get_Range("A3"), ws.get_Range("C1:C4"), ";"));
             Assert.Equal("", f.strXJoinIf(ws.get_Range("A1:A4"), "North", ws.get_Range("C1:C3")));
             Assert.Equal("2,'O''Neil',NULL,NULL", f.strXsql(ws.get_Range("B4:C5")));
+            Assert.Equal("\"\"", f.strXqq(ws.get_Range("A9")));          // an empty cell
+            Assert.Equal("", f.strXJoin(ws.get_Range("A9")));
+            ws.get_Range("B9").Value = 2.5;
+            Assert.Equal("2.5,NULL", Comma(() => f.strXsql(ws.get_Range("B9:C9"))));
             Assert.Equal("three apples", f.strXToWords(3, ws.get_Range("E1:E3"), 10));
             Assert.Equal("12 apples", f.strXToWords(12, ws.get_Range("E1:E3"), 10));
             Assert.Equal("One apple", f.strXToWords(1, ws.get_Range("E1:E3"), 10, "c"));

@@ -32,7 +32,7 @@ namespace AllaRix
         {
             string sout;
             if (r is Range)
-                sout = ((Range)r).Value.ToString();
+                sout = Convert.ToString(((Range)r).Value);
             else
                 sout = r.ToString();
 
@@ -75,7 +75,7 @@ namespace AllaRix
         {
 
             if (r.Rows.Count == 1 && r.Columns.Count == 1)
-                return r.Value.ToString();
+                return Convert.ToString((object)r.Value);
             else
             {
                 string csout = string.Empty;
@@ -186,8 +186,8 @@ namespace AllaRix
                     substr = "NULL";
                 else
                 {
-                    // cast the object to a string
-                    substr = vo.ToString();
+                    // cast the object to a string; numbers with a decimal point whatever the culture
+                    substr = Convert.ToString(vo, CultureInfo.InvariantCulture);
                     // for numbers, should be no special treatment required
                     if (vo is DateTime)
                     {
