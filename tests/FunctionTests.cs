@@ -237,6 +237,7 @@ namespace AlteTor.Tests
             Assert.Equal(26.0, f.pvSum("Amount", pt, "Region", "Total"));
             Assert.Equal(26.0, f.pvSum("Amount", pt, "Region", ""));
             Assert.Equal(26.0, f.pvSum("Amount", pt, "", "North"));
+            Assert.Equal(26.0, f.pvSum("Amount", pt, "Product", "North"));   // a field the pivot lacks is no criterion
             Assert.Equal(0, f.pvSum("Amount", pt, "Region", "Nowhere"));
             Assert.Equal(0, f.pvSum("Cost", pt, "Region", "North"));
         }

@@ -410,6 +410,9 @@ namespace AlteTor.Client.Office
             if(ls.Count == 0)
                 return r;
 
+            if (pv.getPivotField(field) == null)
+                return r;
+
             Range rng = null;
             foreach (string item in ls)
             {
