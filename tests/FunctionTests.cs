@@ -300,6 +300,8 @@ namespace AlteTor.Tests
             Assert.Equal(0, f.appCount(cell, "BSc", 2020.0));
             Assert.Equal("<awards><award>PhD</award><award>MSc</award></awards>", f.makexml(d.get_Range("G1:G3"), "awards", "award"));
             Assert.Equal("<l><i v=\"PhD\"/><i v=\"MSc\"/></l>", f.makexml(d.get_Range("G1:G2"), "l", "i", "v"));
+            d.get_Range("G9").Value = "R&D <\"x\">";
+            Assert.Equal("<l><i>R&amp;D &lt;&quot;x&quot;&gt;</i></l>", f.makexml(d.get_Range("G9"), "l", "i"));
         }
 
         [Fact]

@@ -49,10 +49,10 @@ namespace AlteTor.Client.Office
                 {
                     if (attr == string.Empty)
                         sb.Append(string.Format("<{0}>{1}</{0}>",
-                            element, Convert.ToString(cell.Value)));
+                            element, System.Security.SecurityElement.Escape(Convert.ToString(cell.Value))));
                     else
                         sb.Append(string.Format("<{0} {1}=\"{2}\"/>",
-                            element,attr, Convert.ToString(cell.Value)));
+                            element,attr, System.Security.SecurityElement.Escape(Convert.ToString(cell.Value))));
                 }
             }
             return string.Format("<{0}>{1}</{0}>",root,sb.ToString());
