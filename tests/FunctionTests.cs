@@ -321,6 +321,7 @@ namespace AlteTor.Tests
             Assert.Equal("<Data><v c=\"DE\">5</v><v c=\"FR\">10</v></Data>", f.mapPivotData("Amount", pt.TableRange1.Cells[2, 1]));
             Assert.Equal("<Data><v c=\"DE\" d=\"N\">5</v><v c=\"FR\" d=\"N\">4</v><v c=\"FR\" d=\"S\">6</v></Data>",
                 f.mapPivotData("Amount", pt.TableRange1.Cells[2, 1], true, "countryCode", "district"));
+            Assert.Equal("<Data><v>15</v></Data>", f.mapPivotData("Amount", pt.TableRange1.Cells[2, 1], false, ""));   // continent level
             Assert.Equal("<CountryFilter Continent=\"EU\"><Codes><C i=\"FR\" /><C i=\"DE\" /></Codes></CountryFilter>", f.CountryFilter("FR||DE", "EU"));
             Assert.Equal("<CountryFilter><Codes><C i=\"FR\" /><C i=\"DE\" /><C i=\"IT\" /></Codes></CountryFilter>", f.CountryFilter(ws.get_Range("A1:A4")));
         }

@@ -1,6 +1,7 @@
 using AlteTor.Common;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using System.Windows.Forms;
@@ -99,9 +100,15 @@ namespace AlteTor.Client.Office
             string countrystr = string.Empty;
             string districtstr = string.Empty;
             double val = 0;
-            if (DistrictFieldName == string.Empty)
+            if (pcountry == null)
             {
-                // map at Country (or continent) level
+                // map at continent level: the whole pivot table, within the filters
+                val = Convert.ToDouble(pm.pvSum(ValueFieldName, pt, f1, i1, f2, i2, f3, i3, f4, i4, f5, i5, f6, i6, f7, i7, f8, i8));
+                if (val != 0 || !IgnoreZero) dataset.Append(string.Format(CultureInfo.InvariantCulture, "<v>{0}</v>", val));
+            }
+            else if (DistrictFieldName == string.Empty)
+            {
+                // map at Country level
                 foreach (Excel.PivotItem i in pcountry.PivotItems())
                 {
                     object oval =  pm.pvSum(ValueFieldName, pt, CountryFieldName, i.Name
