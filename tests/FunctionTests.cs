@@ -324,6 +324,15 @@ namespace AlteTor.Tests
             Assert.Equal("<Data><v>15</v></Data>", f.mapPivotData("Amount", pt.TableRange1.Cells[2, 1], false, ""));   // continent level
             Assert.Equal("<CountryFilter Continent=\"EU\"><Codes><C i=\"FR\" /><C i=\"DE\" /></Codes></CountryFilter>", f.CountryFilter("FR||DE", "EU"));
             Assert.Equal("<CountryFilter><Codes><C i=\"FR\" /><C i=\"DE\" /><C i=\"IT\" /></Codes></CountryFilter>", f.CountryFilter(ws.get_Range("A1:A4")));
+
+            // fractions kept, written with a point; a number as text; & and < in a name
+            ws.get_Range("K1").Value = "R&D <Lab>"; ws.get_Range("L1").Value = "FR"; ws.get_Range("M1").Value = 2.5; ws.get_Range("N1").Value = 42.0;
+            ws.get_Range("C13").Value = 0.4; pt.RefreshTable();
+            Assert.Equal("<Data><v c=\"FR\">2.5</v></Data>", Comma(() => f.mapVLookupData(ws.get_Range("L1:M1"), 2, 1)));
+            Assert.Equal("<Data><v c=\"FR\">2.5</v></Data>", Comma(() => f.mapData(ws.get_Range("L1:M1"))));
+            Assert.Equal("<Places><P n=\"R&amp;D &lt;Lab&gt;\"  c=\"FR\" t=\"42\">2.5</P></Places>", Comma(() => f.placesVLookupData(ws.get_Range("K1:N1"), 1, 2, 0, 3, 4)));
+            Assert.Equal("<Data><v c=\"FR\">4</v><v c=\"FR\">6</v><v c=\"DE\">0.4</v></Data>", Comma(() => f.mapListData(ws.get_Range("B13"), "Amount", "countryCode")));
+            Assert.Equal("<Data><v c=\"DE\">0.4</v><v c=\"FR\">10</v></Data>", Comma(() => f.mapPivotData("Amount", pt.TableRange1.Cells[2, 1])));
         }
 
         [Fact]

@@ -118,7 +118,7 @@ namespace AlteTor.Client.Office
                     {
                         val = Convert.ToDouble(oval);
                         countrystr = string.Format(" c=\"{0}\"", i.Name);
-                        if (val != 0 || !IgnoreZero) dataset.Append(string.Format("<v{0}{1}>{2}</v>", countrystr, districtstr, val));
+                        if (val != 0 || !IgnoreZero) dataset.Append(string.Format(CultureInfo.InvariantCulture, "<v{0}{1}>{2}</v>", countrystr, districtstr, val));
                     }
                 }
             }
@@ -136,7 +136,7 @@ namespace AlteTor.Client.Office
                             val = Convert.ToDouble(oval);
                             countrystr = string.Format(" c=\"{0}\"", i.Name);
                             districtstr = string.Format(" d=\"{0}\"", j.Name);
-                            if (val != 0 || !IgnoreZero) dataset.Append(string.Format("<v{0}{1}>{2}</v>", countrystr, districtstr, val));
+                            if (val != 0 || !IgnoreZero) dataset.Append(string.Format(CultureInfo.InvariantCulture, "<v{0}{1}>{2}</v>", countrystr, districtstr, val));
                         }
                     }
                 }
@@ -176,12 +176,12 @@ namespace AlteTor.Client.Office
                 string districtstr = string.Empty;
                 Excel.Range c1 = r.Cells[1, valcol];
 
-                int v = Convert.ToInt32(r.Cells[1, valcol].Value);
+                double v = Convert.ToDouble(r.Cells[1, valcol].Value);
                 if (ctrycol > 0) countrystr = string.Format(" c=\"{0}\"", (string)r.Cells[1, ctrycol].Value);
                 if (dictcol > 0) districtstr = string.Format(" d=\"{0}\"", (string)r.Cells[1, dictcol].Value);
-                string textstr = textcol > 0 ? Convert.ToString(r.Cells[1, textcol].Value) : string.Empty;
+                string textstr = textcol > 0 ? System.Security.SecurityElement.Escape(Convert.ToString(r.Cells[1, textcol].Value)) : string.Empty;
                 if (textstr != null && textstr != string.Empty) textstr = string.Format(" t=\"{0}\"", textstr);
-                if (v!= 0 || !IgnoreZero)dataset.Append(string.Format("<v{0}{1}{2}>{3}</v>", countrystr, districtstr, textstr, v));    
+                if (v!= 0 || !IgnoreZero)dataset.Append(string.Format(CultureInfo.InvariantCulture, "<v{0}{1}{2}>{3}</v>", countrystr, districtstr, textstr, v));    
 
             }
 
@@ -261,15 +261,15 @@ namespace AlteTor.Client.Office
             string textXml = string.Empty;
             for (int i = 1; i <= r.Rows.Count; i++)
             {
-                int val = Convert.ToInt32(r[i, ValueColumn].Value);
+                double val = Convert.ToDouble(r[i, ValueColumn].Value);
                 if (CountryColumn > 0) countryXml = string.Format(" c=\"{0}\"", (string)r[i, CountryColumn].Value);
                 if (DistrictColumn > 0) districtXml = string.Format(" d=\"{0}\"", (string)r[i, DistrictColumn].Value);
                 if (TextColumn > 0)
                 {
-                    textXml = Convert.ToString(r[i, TextColumn].Value);
+                    textXml = System.Security.SecurityElement.Escape(Convert.ToString(r[i, TextColumn].Value));
                     if (textXml != null && textXml != string.Empty) textXml = string.Format(" t=\"{0}\"", textXml);
                 }
-                if (val != 0 || !IgnoreZero) sb.Append(string.Format("<v{0}{1}{2}>{3}</v>", countryXml, districtXml,  textXml,  val));
+                if (val != 0 || !IgnoreZero) sb.Append(string.Format(CultureInfo.InvariantCulture, "<v{0}{1}{2}>{3}</v>", countryXml, districtXml,  textXml,  val));
             }
             return string.Format("<Data>{0}</Data>", sb.ToString());
         }
@@ -290,10 +290,10 @@ namespace AlteTor.Client.Office
                 sb.Clear();
                 for (int i = 1; i <= r.Rows.Count; i++)
                 {
-                    int val = Convert.ToInt32(r[i, 2].Value);
+                    double val = Convert.ToDouble(r[i, 2].Value);
 
                     string cntry = (string)r[i, 1].Value;
-                    sb.Append(string.Format("<v c=\"{0}\">{1}</v>", cntry, val));
+                    sb.Append(string.Format(CultureInfo.InvariantCulture, "<v c=\"{0}\">{1}</v>", cntry, val));
                 }
                 return string.Format("<Data>{0}</Data>", sb.ToString());
 
@@ -459,7 +459,7 @@ namespace AlteTor.Client.Office
             
             for (int i = 1; i <= r.Rows.Count; i++)
             {
-                string placename = Convert.ToString(r[i, PlaceColumn].Value);
+                string placename = System.Security.SecurityElement.Escape(Convert.ToString(r[i, PlaceColumn].Value));
                 if (ValueColumn > 0)
                 {
                     valstr = Convert.ToString(r[i, ValueColumn].Value);
@@ -468,7 +468,7 @@ namespace AlteTor.Client.Office
                 if (DistrictColumn > 0) districtXml = string.Format(" d=\"{0}\"", (string)r[i, DistrictColumn].Value);
                 if (TextColumn > 0)
                 {
-                    textXml = (string)r[i, TextColumn].Value;
+                    textXml = System.Security.SecurityElement.Escape(Convert.ToString(r[i, TextColumn].Value));
                     if (textXml != null && textXml != string.Empty) textXml = string.Format(" t=\"{0}\"", textXml);
                 }
                 if (placename != null && placename != string.Empty)
@@ -477,8 +477,8 @@ namespace AlteTor.Client.Office
 
                     if (valstr != null && valstr != string.Empty)
                     {
-                        int val = Convert.ToInt32(valstr);
-                        if (val != 0 || !IgnoreZero) sb.Append(string.Format("<P n=\"{3}\" {0}{1}{2}>{4}</P>"
+                        double val = Convert.ToDouble(valstr);
+                        if (val != 0 || !IgnoreZero) sb.Append(string.Format(CultureInfo.InvariantCulture, "<P n=\"{3}\" {0}{1}{2}>{4}</P>"
                             , countryXml, districtXml, textXml, placename, val));
                         else sb.Append(string.Format("<P n=\"{3}\" {0}{1}{2}/>"
                             , countryXml, districtXml, textXml, placename));
