@@ -357,11 +357,13 @@ namespace AlteTor.Tests
             var (app, module, wb) = Open(@"<workbook active=""Map"">
   <name name=""maptarget"" sheet=""Map"" refersTo=""=Map!$D$2""/><name name=""mapdef"" sheet=""Other"" refersTo=""=Other!$A$1""/>
   <sheet name=""Map""><c a=""A1"" v=""s:&lt;MapDefinition&gt;&lt;Layer name='states'/&gt;&lt;/MapDefinition&gt;""/><c a=""A2"" v=""s:no map here""/></sheet>
-  <sheet name=""Other""><c a=""A1"" v=""s:&lt;MapDefinition&gt;&lt;Layer name='towns'/&gt;&lt;/MapDefinition&gt;""/><c a=""B3"" v=""n:1""/></sheet>
+  <sheet name=""Other""><c a=""A1"" v=""s:&lt;MapDefinition&gt;&lt;Layer name='towns &amp;amp; 5%'/&gt;&lt;/MapDefinition&gt;""/><c a=""B3"" v=""n:1""/></sheet>
 </workbook>");
             var server = new WebServer.Server(WebServer.Server.FreePort());
             IWebProxy proxy = WebRequest.DefaultWebProxy;
             List<string> boxes;
+            string jpeg = Path.Combine(Path.GetTempPath(), "temp.jpeg");
+            File.Delete(jpeg);
             try
             {
                 WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:" + server.Port);
@@ -376,12 +378,13 @@ namespace AlteTor.Tests
             finally { WebRequest.DefaultWebProxy = proxy; server.Dispose(); }
 
             Assert.Equal(new[] { "AlteTor Office Tools" }, boxes);
-            Assert.Equal(new[] { "<MapDefinition><Layer name='states'/></MapDefinition>", "<MapDefinition><Layer name='towns'/></MapDefinition>" }, server.Rendered);
+            Assert.Equal(new[] { "<MapDefinition><Layer name='states'/></MapDefinition>", "<MapDefinition><Layer name='towns &amp; 5%'/></MapDefinition>" }, server.Rendered);
+            Assert.True(File.Exists(jpeg));                                  // the picture kept in the machine's temp folder
             Excel.Shape map = Sheet(wb, "Map").Shapes.Item(1), other = Sheet(wb, "Other").Shapes.Item(1);
             Assert.Equal("144 15 240 180", $"{map.Left} {map.Top} {Math.Round(map.Width)} {Math.Round(map.Height)}");
             Assert.Equal("48 30", $"{other.Left} {other.Top}");
             Assert.False(app.StatusBar);
-            File.Delete(@"C:\files\temp.jpeg");
+            File.Delete(jpeg);
         }
     }
 }

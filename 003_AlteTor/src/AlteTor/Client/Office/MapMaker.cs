@@ -24,7 +24,7 @@ namespace AlteTor.Client.Office
             postDataSbTest.Clear();
             postDataSbTest.Append("rc:OutputFormat=JPEG");
             postDataSbTest.Append("&MapDefinition=");
-            postDataSbTest.Append(MapDefinition);
+            postDataSbTest.Append(System.Net.WebUtility.UrlEncode(MapDefinition));
 
             
 
@@ -51,7 +51,8 @@ namespace AlteTor.Client.Office
 
             System.Net.HttpWebResponse webResponseTest = webRequestTest.GetResponse() as System.Net.HttpWebResponse;
             System.Drawing.Image image = System.Drawing.Image.FromStream(webResponseTest.GetResponseStream());
-            image.Save("C:\\files\\temp.jpeg");
+            string tempFile = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "temp.jpeg");
+            image.Save(tempFile);
 
 
             Microsoft.Office.Interop.Excel._Application excelApp1 = AddinModule.CurrentInstance.ExcelApp;
@@ -64,7 +65,7 @@ namespace AlteTor.Client.Office
                 float Left = (float)Convert.ToInt32(TargetRange.Left);
                 
                 
-                Microsoft.Office.Interop.Excel.Shape s = activeSheet.Shapes.AddPicture(@"C:\files\temp.jpeg", Microsoft.Office.Core.MsoTriState.msoFalse, 
+                Microsoft.Office.Interop.Excel.Shape s = activeSheet.Shapes.AddPicture(tempFile, Microsoft.Office.Core.MsoTriState.msoFalse, 
                     Microsoft.Office.Core.MsoTriState.msoTrue, Left, Top, image.Width, image.Height);
                 float width = 0.6f;
                 float height = 0.6f;
@@ -75,6 +76,8 @@ namespace AlteTor.Client.Office
                 
                 
             }
+            image.Dispose();
+            webResponseTest.Close();
             
 
            
