@@ -349,6 +349,18 @@ namespace AlteTor.Tests
             Assert.EndsWith(@"Sea\50\#3498DB.jpg", tile);
             Assert.Contains(tile, Directory.GetFiles(Path.GetTempPath()));   // the tile drawn (under Mono, its "\\" stay in the file name)
             Assert.False(c.Axes(Excel.XlAxisType.xlValue).HasMajorGridlines);
+
+            // the chart's palette saved: Office's RGB (blue high) as its colour; with no chart, nothing saved
+            object saver = Activator.CreateInstance(typeof(AddinModule).Assembly.GetType("AlteTor.Client.Office.xlSavePalette"));
+            Chart(wb, 2).SeriesCollection(1).Fill.ForeColor.RGB = 0x3A1F93;
+            Chart(wb, 2).Select();
+            app.FileDialogAnswers.Enqueue(Path.Combine(dir, "saved.pcp"));
+            saver.GetType().GetMethod("SavePalette").Invoke(saver, null);
+            Assert.Equal("#931F3A", File.ReadAllLines(Path.Combine(dir, "saved.pcp")).Last());
+            Sheet(wb, "Data").Range["A1"].Select();
+            app.FileDialogAnswers.Enqueue(Path.Combine(dir, "none.pcp"));
+            saver.GetType().GetMethod("SavePalette").Invoke(saver, null);
+            Assert.False(File.Exists(Path.Combine(dir, "none.pcp")));
         }
 
         [Fact]

@@ -19,7 +19,7 @@ namespace AlteTor.Client.Office
             Microsoft.Office.Interop.Excel._Application app = AddinModule.CurrentInstance.ExcelApp;
             Microsoft.Office.Interop.Excel.Chart ch = app.ActiveChart;
 
-            if (getPalettePath())
+            if (ch != null && getPalettePath())
                 writePalette(ch);
         }
 
@@ -90,7 +90,8 @@ namespace AlteTor.Client.Office
                                 if (s.Fill.TextureName.Substring(0, 4) == "PAN_")
                                 // the palette bitmaps are in a directory
                                 {
-                                    string pfile=    @"\Publication Materials\Palettes\PANTONE";
+                                    string pfile=    Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location)
+                                        + @"\Publication Materials\Palettes\PANTONE\" + s.Fill.TextureName;
                                     Bitmap txtImage = Image.FromFile(pfile) as Bitmap;
                                     wColor = txtImage.GetPixel(0, 0);
                                 }
@@ -101,10 +102,10 @@ namespace AlteTor.Client.Office
                             }
                             break;
                         case Microsoft.Office.Core.MsoFillType.msoFillSolid:
-                            wColor = Color.FromArgb(s.Fill.ForeColor.RGB);
+                            wColor = ColorTranslator.FromOle(s.Fill.ForeColor.RGB);
                             break;
                         default:
-                            wColor = Color.FromArgb(s.Fill.ForeColor.RGB);
+                            wColor = ColorTranslator.FromOle(s.Fill.ForeColor.RGB);
                             break;
                     }
 
