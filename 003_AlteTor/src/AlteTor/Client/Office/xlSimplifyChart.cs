@@ -58,9 +58,12 @@ namespace AlteTor.Client.Office
                 plotA.Border.LineStyle = XlLineStyle.xlLineStyleNone;
                 plotA.Interior.ColorIndex = XlColorIndex.xlColorIndexNone;
 
-                Legend legn = cht.Legend;
-                legn.Border.LineStyle = XlLineStyle.xlLineStyleNone;
-                setFont(cht.Legend.Font);
+                if (cht.HasLegend)
+                {
+                    Legend legn = cht.Legend;
+                    legn.Border.LineStyle = XlLineStyle.xlLineStyleNone;
+                    setFont(cht.Legend.Font);
+                }
 
                 // Axis
                 // Pie charts have no axes
