@@ -140,7 +140,7 @@ namespace AlteTor.Tests
             Assert.Equal("2019", cb.Text);
             cb.PerformChange("2021");
             Assert.Equal(2021, Sheet(wb, "Data").get_Range("F1").Value);
-            Assert.Throws<FormatException>(() => cb.PerformChange("next year"));
+            cb.PerformChange("next year");                                   // not a year: nothing pushed
             Assert.Equal(2021, Sheet(wb, "Data").get_Range("F1").Value);
             app.Workbooks.Open(AddinHost.TempFile(AddinTests.SalesBook)); // no reportyear there
             Assert.False(cb.Enabled);

@@ -240,7 +240,8 @@ namespace AlteTor.Client.Office
             {
                 ExcelWorkbookWrapper ew = new ExcelWorkbookWrapper(ExcelApp.ActiveWorkbook);
 
-                int year = Convert.ToInt32(text);
+                int year;
+                if (!int.TryParse(text, out year)) return;
 
                 cbReportYear.Enabled = ew.PushValue("reportyear", year);
             }
@@ -763,6 +764,7 @@ namespace AlteTor.Client.Office
                         qt.PreserveColumnInfo = true;
                     }
 
+                    if (lo.DataBodyRange == null) return;
                     lo.DataBodyRange.WrapText = true;
                     lo.DataBodyRange.VerticalAlignment = Microsoft.Office.Interop.Excel.XlVAlign.xlVAlignTop;
                     foreach (Microsoft.Office.Interop.Excel.ListColumn c in lo.ListColumns)
@@ -1118,6 +1120,7 @@ namespace AlteTor.Client.Office
                         qt.PreserveColumnInfo = true;
                     }
 
+                    if (lo.DataBodyRange == null) return;
                     lo.DataBodyRange.WrapText = true;
                     lo.DataBodyRange.VerticalAlignment = Microsoft.Office.Interop.Excel.XlVAlign.xlVAlignTop;
                     foreach (Microsoft.Office.Interop.Excel.ListColumn c in lo.ListColumns)
