@@ -336,7 +336,7 @@ namespace AlteTor.Tests
                 f("optApply1").Checked = true;
                 f("cboGridline").SelectedIndex = 2;
                 f("cmdOK").PerformClick();
-                colour = f("picCol1").BackColor;
+                colour = f("picCol2").BackColor;
                 f("cmdClose").PerformClick();
             });
 

@@ -192,15 +192,15 @@ namespace AlteTor.Client.Office
         {
             switch (i)
             {
-                case 1:
-                    return picCol1;
-                case 2:
-                    return picCol2;
-                case 3:
-                    return picCol3;
-                case 4:
-                    return picCol4;
                 case 0:
+                    return picCol1;
+                case 1:
+                    return picCol2;
+                case 2:
+                    return picCol3;
+                case 3:
+                    return picCol4;
+                case 4:
                     return picCol5;
                 case 5:
                     return picCol6;

@@ -37,6 +37,7 @@ namespace AlteTor.Client.Office
                 {
                     case ".pcp": getPaletteColoursFromPPL(); break;
                     case ".html": getPaletteColoursFromCLHTML(); break;
+                    default: PaletteFile = null; return false;
                 }
                 PaletteName = Path.GetFileNameWithoutExtension(PaletteFile);
                 int p = PaletteName.IndexOf("_");
@@ -56,7 +57,7 @@ namespace AlteTor.Client.Office
 
                 while ((l = sr.ReadLine()) != null)
                 {
-                    if (!l.StartsWith("*"))
+                    if (!l.StartsWith("*") && l.Trim() != string.Empty)
                     {
                
                         Color c;
