@@ -103,6 +103,14 @@ namespace AlteTor.Tests
 
         static string At(Excel.Range r) => $"{r.Row},{r.Column},{r.Rows.Count},{r.Columns.Count}";
 
+        // runs f as for a user whose culture writes numbers with a decimal comma
+        static T Comma<T>(System.Func<T> f)
+        {
+            var was = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try { return f(); } finally { System.Threading.Thread.CurrentThread.CurrentCulture = was; }
+        }
+
         static Excel.PivotTable Ledger(out Excel.Worksheet ws)
         {
             ws = Open(LedgerBook, "P", out _);
@@ -122,6 +130,10 @@ namespace AlteTor.Tests
             Assert.Equal("Ann;Cy", f.strXJoinIf(ws.get_Range("A1:A4"), ws.get_Range("A3"), ws.get_Range("C1:C4"), ";"));
             Assert.Equal("", f.strXJoinIf(ws.get_Range("A1:A4"), "North", ws.get_Range("C1:C3")));
             Assert.Equal("2,'O''Neil',NULL,NULL", f.strXsql(ws.get_Range("B4:C5")));
+            Assert.Equal("\"\"", f.strXqq(ws.get_Range("A9")));          // an empty cell
+            Assert.Equal("", f.strXJoin(ws.get_Range("A9")));
+            ws.get_Range("B9").Value = 2.5;
+            Assert.Equal("2.5,NULL", Comma(() => f.strXsql(ws.get_Range("B9:C9"))));
             Assert.Equal("three apples", f.strXToWords(3, ws.get_Range("E1:E3"), 10));
             Assert.Equal("12 apples", f.strXToWords(12, ws.get_Range("E1:E3"), 10));
             Assert.Equal("One apple", f.strXToWords(1, ws.get_Range("E1:E3"), 10, "c"));
@@ -225,6 +237,7 @@ namespace AlteTor.Tests
             Assert.Equal(26.0, f.pvSum("Amount", pt, "Region", "Total"));
             Assert.Equal(26.0, f.pvSum("Amount", pt, "Region", ""));
             Assert.Equal(26.0, f.pvSum("Amount", pt, "", "North"));
+            Assert.Equal(26.0, f.pvSum("Amount", pt, "Product", "North"));   // a field the pivot lacks is no criterion
             Assert.Equal(0, f.pvSum("Amount", pt, "Region", "Nowhere"));
             Assert.Equal(0, f.pvSum("Cost", pt, "Region", "North"));
         }
@@ -287,6 +300,8 @@ namespace AlteTor.Tests
             Assert.Equal(0, f.appCount(cell, "BSc", 2020.0));
             Assert.Equal("<awards><award>PhD</award><award>MSc</award></awards>", f.makexml(d.get_Range("G1:G3"), "awards", "award"));
             Assert.Equal("<l><i v=\"PhD\"/><i v=\"MSc\"/></l>", f.makexml(d.get_Range("G1:G2"), "l", "i", "v"));
+            d.get_Range("G9").Value = "R&D <\"x\">";
+            Assert.Equal("<l><i>R&amp;D &lt;&quot;x&quot;&gt;</i></l>", f.makexml(d.get_Range("G9"), "l", "i"));
         }
 
         [Fact]
@@ -306,8 +321,18 @@ namespace AlteTor.Tests
             Assert.Equal("<Data><v c=\"DE\">5</v><v c=\"FR\">10</v></Data>", f.mapPivotData("Amount", pt.TableRange1.Cells[2, 1]));
             Assert.Equal("<Data><v c=\"DE\" d=\"N\">5</v><v c=\"FR\" d=\"N\">4</v><v c=\"FR\" d=\"S\">6</v></Data>",
                 f.mapPivotData("Amount", pt.TableRange1.Cells[2, 1], true, "countryCode", "district"));
+            Assert.Equal("<Data><v>15</v></Data>", f.mapPivotData("Amount", pt.TableRange1.Cells[2, 1], false, ""));   // continent level
             Assert.Equal("<CountryFilter Continent=\"EU\"><Codes><C i=\"FR\" /><C i=\"DE\" /></Codes></CountryFilter>", f.CountryFilter("FR||DE", "EU"));
             Assert.Equal("<CountryFilter><Codes><C i=\"FR\" /><C i=\"DE\" /><C i=\"IT\" /></Codes></CountryFilter>", f.CountryFilter(ws.get_Range("A1:A4")));
+
+            // fractions kept, written with a point; a number as text; & and < in a name
+            ws.get_Range("K1").Value = "R&D <Lab>"; ws.get_Range("L1").Value = "FR"; ws.get_Range("M1").Value = 2.5; ws.get_Range("N1").Value = 42.0;
+            ws.get_Range("C13").Value = 0.4; pt.RefreshTable();
+            Assert.Equal("<Data><v c=\"FR\">2.5</v></Data>", Comma(() => f.mapVLookupData(ws.get_Range("L1:M1"), 2, 1)));
+            Assert.Equal("<Data><v c=\"FR\">2.5</v></Data>", Comma(() => f.mapData(ws.get_Range("L1:M1"))));
+            Assert.Equal("<Places><P n=\"R&amp;D &lt;Lab&gt;\"  c=\"FR\" t=\"42\">2.5</P></Places>", Comma(() => f.placesVLookupData(ws.get_Range("K1:N1"), 1, 2, 0, 3, 4)));
+            Assert.Equal("<Data><v c=\"FR\">4</v><v c=\"FR\">6</v><v c=\"DE\">0.4</v></Data>", Comma(() => f.mapListData(ws.get_Range("B13"), "Amount", "countryCode")));
+            Assert.Equal("<Data><v c=\"DE\">0.4</v><v c=\"FR\">10</v></Data>", Comma(() => f.mapPivotData("Amount", pt.TableRange1.Cells[2, 1])));
         }
 
         [Fact]

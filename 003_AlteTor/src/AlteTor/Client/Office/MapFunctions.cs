@@ -1,6 +1,7 @@
 using AlteTor.Common;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using System.Windows.Forms;
@@ -99,9 +100,15 @@ namespace AlteTor.Client.Office
             string countrystr = string.Empty;
             string districtstr = string.Empty;
             double val = 0;
-            if (DistrictFieldName == string.Empty)
+            if (pcountry == null)
             {
-                // map at Country (or continent) level
+                // map at continent level: the whole pivot table, within the filters
+                val = Convert.ToDouble(pm.pvSum(ValueFieldName, pt, f1, i1, f2, i2, f3, i3, f4, i4, f5, i5, f6, i6, f7, i7, f8, i8));
+                if (val != 0 || !IgnoreZero) dataset.Append(string.Format(CultureInfo.InvariantCulture, "<v>{0}</v>", val));
+            }
+            else if (DistrictFieldName == string.Empty)
+            {
+                // map at Country level
                 foreach (Excel.PivotItem i in pcountry.PivotItems())
                 {
                     object oval =  pm.pvSum(ValueFieldName, pt, CountryFieldName, i.Name
@@ -111,7 +118,7 @@ namespace AlteTor.Client.Office
                     {
                         val = Convert.ToDouble(oval);
                         countrystr = string.Format(" c=\"{0}\"", i.Name);
-                        if (val != 0 || !IgnoreZero) dataset.Append(string.Format("<v{0}{1}>{2}</v>", countrystr, districtstr, val));
+                        if (val != 0 || !IgnoreZero) dataset.Append(string.Format(CultureInfo.InvariantCulture, "<v{0}{1}>{2}</v>", countrystr, districtstr, val));
                     }
                 }
             }
@@ -129,7 +136,7 @@ namespace AlteTor.Client.Office
                             val = Convert.ToDouble(oval);
                             countrystr = string.Format(" c=\"{0}\"", i.Name);
                             districtstr = string.Format(" d=\"{0}\"", j.Name);
-                            if (val != 0 || !IgnoreZero) dataset.Append(string.Format("<v{0}{1}>{2}</v>", countrystr, districtstr, val));
+                            if (val != 0 || !IgnoreZero) dataset.Append(string.Format(CultureInfo.InvariantCulture, "<v{0}{1}>{2}</v>", countrystr, districtstr, val));
                         }
                     }
                 }
@@ -169,12 +176,12 @@ namespace AlteTor.Client.Office
                 string districtstr = string.Empty;
                 Excel.Range c1 = r.Cells[1, valcol];
 
-                int v = Convert.ToInt32(r.Cells[1, valcol].Value);
+                double v = Convert.ToDouble(r.Cells[1, valcol].Value);
                 if (ctrycol > 0) countrystr = string.Format(" c=\"{0}\"", (string)r.Cells[1, ctrycol].Value);
                 if (dictcol > 0) districtstr = string.Format(" d=\"{0}\"", (string)r.Cells[1, dictcol].Value);
-                string textstr = textcol > 0 ? Convert.ToString(r.Cells[1, textcol].Value) : string.Empty;
+                string textstr = textcol > 0 ? System.Security.SecurityElement.Escape(Convert.ToString(r.Cells[1, textcol].Value)) : string.Empty;
                 if (textstr != null && textstr != string.Empty) textstr = string.Format(" t=\"{0}\"", textstr);
-                if (v!= 0 || !IgnoreZero)dataset.Append(string.Format("<v{0}{1}{2}>{3}</v>", countrystr, districtstr, textstr, v));    
+                if (v!= 0 || !IgnoreZero)dataset.Append(string.Format(CultureInfo.InvariantCulture, "<v{0}{1}{2}>{3}</v>", countrystr, districtstr, textstr, v));    
 
             }
 
@@ -254,15 +261,15 @@ namespace AlteTor.Client.Office
             string textXml = string.Empty;
             for (int i = 1; i <= r.Rows.Count; i++)
             {
-                int val = Convert.ToInt32(r[i, ValueColumn].Value);
+                double val = Convert.ToDouble(r[i, ValueColumn].Value);
                 if (CountryColumn > 0) countryXml = string.Format(" c=\"{0}\"", (string)r[i, CountryColumn].Value);
                 if (DistrictColumn > 0) districtXml = string.Format(" d=\"{0}\"", (string)r[i, DistrictColumn].Value);
                 if (TextColumn > 0)
                 {
-                    textXml = Convert.ToString(r[i, TextColumn].Value);
+                    textXml = System.Security.SecurityElement.Escape(Convert.ToString(r[i, TextColumn].Value));
                     if (textXml != null && textXml != string.Empty) textXml = string.Format(" t=\"{0}\"", textXml);
                 }
-                if (val != 0 || !IgnoreZero) sb.Append(string.Format("<v{0}{1}{2}>{3}</v>", countryXml, districtXml,  textXml,  val));
+                if (val != 0 || !IgnoreZero) sb.Append(string.Format(CultureInfo.InvariantCulture, "<v{0}{1}{2}>{3}</v>", countryXml, districtXml,  textXml,  val));
             }
             return string.Format("<Data>{0}</Data>", sb.ToString());
         }
@@ -283,10 +290,10 @@ namespace AlteTor.Client.Office
                 sb.Clear();
                 for (int i = 1; i <= r.Rows.Count; i++)
                 {
-                    int val = Convert.ToInt32(r[i, 2].Value);
+                    double val = Convert.ToDouble(r[i, 2].Value);
 
                     string cntry = (string)r[i, 1].Value;
-                    sb.Append(string.Format("<v c=\"{0}\">{1}</v>", cntry, val));
+                    sb.Append(string.Format(CultureInfo.InvariantCulture, "<v c=\"{0}\">{1}</v>", cntry, val));
                 }
                 return string.Format("<Data>{0}</Data>", sb.ToString());
 
@@ -452,7 +459,7 @@ namespace AlteTor.Client.Office
             
             for (int i = 1; i <= r.Rows.Count; i++)
             {
-                string placename = Convert.ToString(r[i, PlaceColumn].Value);
+                string placename = System.Security.SecurityElement.Escape(Convert.ToString(r[i, PlaceColumn].Value));
                 if (ValueColumn > 0)
                 {
                     valstr = Convert.ToString(r[i, ValueColumn].Value);
@@ -461,7 +468,7 @@ namespace AlteTor.Client.Office
                 if (DistrictColumn > 0) districtXml = string.Format(" d=\"{0}\"", (string)r[i, DistrictColumn].Value);
                 if (TextColumn > 0)
                 {
-                    textXml = (string)r[i, TextColumn].Value;
+                    textXml = System.Security.SecurityElement.Escape(Convert.ToString(r[i, TextColumn].Value));
                     if (textXml != null && textXml != string.Empty) textXml = string.Format(" t=\"{0}\"", textXml);
                 }
                 if (placename != null && placename != string.Empty)
@@ -470,8 +477,8 @@ namespace AlteTor.Client.Office
 
                     if (valstr != null && valstr != string.Empty)
                     {
-                        int val = Convert.ToInt32(valstr);
-                        if (val != 0 || !IgnoreZero) sb.Append(string.Format("<P n=\"{3}\" {0}{1}{2}>{4}</P>"
+                        double val = Convert.ToDouble(valstr);
+                        if (val != 0 || !IgnoreZero) sb.Append(string.Format(CultureInfo.InvariantCulture, "<P n=\"{3}\" {0}{1}{2}>{4}</P>"
                             , countryXml, districtXml, textXml, placename, val));
                         else sb.Append(string.Format("<P n=\"{3}\" {0}{1}{2}/>"
                             , countryXml, districtXml, textXml, placename));
