@@ -1,8 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using System.Net;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
 using System.Xml.Linq;
 using AlteTor.Common;
 using AlteTor.Comms;
@@ -21,6 +25,7 @@ namespace AlteTor.Tests
     {
         readonly Server server = new Server(Server.FreePort());
         readonly IWebProxy proxy = WebRequest.DefaultWebProxy;
+        readonly HttpListener far = new HttpListener();
 
         public WebTests() => WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:" + server.Port);
 
@@ -28,6 +33,17 @@ namespace AlteTor.Tests
         {
             WebRequest.DefaultWebProxy = proxy;
             server.Dispose();
+            far.Close();
+        }
+
+        // a far server of the test's own (a plain web server, an authenticating proxy), reached as the proxy
+        void Far(Func<HttpListenerContext, byte[]> answer)
+        {
+            int port = Server.FreePort();
+            far.Prefixes.Add($"http://*:{port}/");
+            far.Start();
+            new Thread(() => { try { while (true) { var c = far.GetContext(); byte[] b = answer(c); c.Response.OutputStream.Write(b, 0, b.Length); c.Response.Close(); } } catch (Exception) { } }) { IsBackground = true }.Start();   // ends as far closes
+            WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:" + port);
         }
 
         static ClickatellApiXML Gateway(string password = "sms-Pass-1") =>
@@ -45,6 +61,12 @@ namespace AlteTor.Tests
             Assert.Equal("61412345678", sent.To);
             Assert.Equal(sent.MsgID, (string)server.Sent[0].Attribute("id"));
             Assert.Equal(new[] { "Meeting at 10 & 50% +1", new string('x', 200) }, server.Sent.Select(m => m.Value));
+            // a gateway answering 200 OK: each reply is read (and let go), a fault thrown
+            Far(c => Encoding.UTF8.GetBytes(new StreamReader(c.Request.InputStream).ReadToEnd().Contains("wrong")
+                ? "<clickAPI><xmlErrorResp><fault>001, Authentication failed</fault></xmlErrorResp></clickAPI>" : "<clickAPI><sendMsgResp><apiMsgId>m1</apiMsgId><to>61412345678</to></sendMsgResp></clickAPI>"));
+            for (int i = 0; i < 3; i++)
+                Assert.Equal("m1", Gateway().Send(new StandardMessage { To = "61412345678", Body = "Hi" }).MsgID);
+            Assert.Throws<Exception>(() => Gateway("wrong").Send(new StandardMessage { To = "61412345678", Body = "Hi" }));
         }
 
         [Fact]

@@ -38,8 +38,8 @@ namespace AlteTor.Comms.SMS {
             req.KeepAlive = true;
             HttpWebResponse resp = req.GetResponse() as HttpWebResponse;
 
-            // assume 202 is Accepted
-            if (resp.StatusCode == HttpStatusCode.Accepted) {
+            // 200 OK or 202 Accepted: the reply is the gateway's xml
+            if (resp.StatusCode == HttpStatusCode.OK || resp.StatusCode == HttpStatusCode.Accepted) {
                 // post the result back as xml
                 StreamReader sr = new StreamReader(resp.GetResponseStream());
                 XmlTextReader xr = new XmlTextReader(sr);
@@ -65,6 +65,7 @@ namespace AlteTor.Comms.SMS {
                 xr.Close();
                 return rtn;
             }
+            resp.Close();
             return null;
         }
 
