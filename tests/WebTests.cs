@@ -109,6 +109,39 @@ namespace AlteTor.Tests
             Assert.Equal(3, XDocument.Load(report).Descendants(XName.Get("Row", "urn:schemas-microsoft-com:office:spreadsheet")).Count());
             var soap = new SoapSource { Url = "http://services.example/airlines.asmx", SoapMethod = "GetAirline", SoapAction = "http://tempuri.org/GetAirline", SoapArgs = "<code>QF</code>" };
             Assert.Equal("Qantas", soap.GetXmlDocument().GetElementsByTagName("name")[0].InnerText);
+            var task = Task.Run(() => new httpSource { Url = "http://intranet.example/docs/price-list.csv", DestinationFileName = "/proc/prices.csv" }.Download());
+            Assert.Throws<AggregateException>(() => task.Wait(10000));   // a folder nobody may write to
+        }
+
+        [Fact]
+        public void WebSources_ReadPlainServersAndProxies()
+        {
+            // a server that names no file, gzips when asked, and a proxy that wants its credentials
+            Far(c =>
+            {
+                if (c.Request.Url.AbsolutePath == "/proxied.csv" && c.Request.Headers["Proxy-Authorization"] == null)
+                {
+                    c.Response.StatusCode = 407;
+                    c.Response.AddHeader("Proxy-Authenticate", "Basic realm=\"proxy\"");
+                }
+                byte[] text = Encoding.UTF8.GetBytes("Item " + c.Request.Url.AbsolutePath);
+                if (c.Request.Url.AbsolutePath != "/zipped.csv") return text;
+                c.Response.AddHeader("Content-Encoding", "gzip");
+                using (var m = new MemoryStream())
+                {
+                    using (var z = new GZipStream(m, CompressionMode.Compress)) z.Write(text, 0, text.Length);
+                    return m.ToArray();
+                }
+            });
+            Assert.Equal("Item /zipped.csv", File.ReadAllText(new httpSource { Url = "http://intranet.example/zipped.csv" }.Download()));
+            string a = new httpSource { Url = "http://intranet.example/a.csv" }.Download(), b = new httpSource { Url = "http://intranet.example/b.csv" }.Download();
+            Assert.Equal("Item /a.csv", File.ReadAllText(a));
+            Assert.Equal("Item /b.csv", File.ReadAllText(b));
+            int asked = 0;
+            var source = new httpSource { Url = "http://intranet.example/proxied.csv" };
+            source.ProxyCredentialsRequired += (object s, out bool retry) => { ((httpSource)s).SetProxyCredentials("proxyuser", "Proxy-1", ""); retry = ++asked < 3; };
+            Assert.Equal("Item /proxied.csv", File.ReadAllText(source.Download()));
+            Assert.Equal(1, asked);
         }
 
         [Fact]

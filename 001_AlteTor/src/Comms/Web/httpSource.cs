@@ -124,6 +124,9 @@ namespace AlteTor.Comms.Web {
                     case "application/pdf":
                     filename = getTempFileName("pdf");
                     break;
+                    default:
+                    filename = getTempFileName("tmp");
+                    break;
                 }
             }
 
@@ -136,7 +139,7 @@ namespace AlteTor.Comms.Web {
                 try {
                     inuse = false;
                     target = File.Create(dest);
-                } catch  {
+                } catch when (File.Exists(dest)) {
                     dest = Path.Combine(destPath, string.Format("{0} ({1}){2}", filename, ++filecount, extn));
                     inuse = true;
                 }
@@ -351,6 +354,9 @@ namespace AlteTor.Comms.Web {
             req.Accept = "*/*";
             req.Headers.Add("Accept-Language", "en-AU");
             req.Headers.Add("Accept-Encoding", "gzip, deflate");
+            req.AutomaticDecompression = DecompressionMethods.GZip | DecompressionMethods.Deflate;
+            if (pusername_ != null && req.Proxy != null)
+                req.Proxy.Credentials = new NetworkCredential(pusername_, ppwd_, pdomain_);
 
             return req;
         }
