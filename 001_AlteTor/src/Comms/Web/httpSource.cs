@@ -21,6 +21,10 @@ namespace AlteTor.Comms.Web {
         private string pusername_;
         private string ppwd_;
         private string pdomain_;
+        // the shell runs files of these types as programs instead of opening them in an application,
+        // so a downloaded file (named by the server) of such a type is not started
+        private static readonly string[] programExtensions = { ".exe", ".com", ".bat", ".cmd", ".pif", ".scr", ".cpl", ".msi", ".msp",
+            ".hta", ".js", ".jse", ".vbs", ".vbe", ".wsf", ".wsh", ".ps1", ".jar", ".lnk", ".url", ".reg", ".inf", ".msc", ".application" };
         public httpSource() {
             Method = "get";
             Url = string.Empty;
@@ -181,7 +185,7 @@ namespace AlteTor.Comms.Web {
         public String DownloadAndOpen() {
             String filename = Download();
             // look at the filename, and open it in the relevant application if we can
-            if (filename != string.Empty) {
+            if (filename != string.Empty && !programExtensions.Contains(Path.GetExtension(filename).ToLower())) {
                 fireStatusChange("Opening file");
                 Process.Start(filename);
             }
@@ -193,12 +197,12 @@ namespace AlteTor.Comms.Web {
             // opens a document and toss back a reference to the COM object
             // used with web pages etc
             String filename = Download();
-            if (filename != string.Empty) {
+            if (filename != string.Empty && !programExtensions.Contains(Path.GetExtension(filename).ToLower())) {
                 Process.Start(filename);
             }
             fireStatusChange("Completed");
             return
-                System.Runtime.InteropServices.Marshal.GetActiveObject(filename);
+                System.Runtime.InteropServices.Marshal.BindToMoniker(filename);
         }
         
         protected HttpWebResponse getResponse() {
