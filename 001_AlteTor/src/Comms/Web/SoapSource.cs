@@ -33,7 +33,9 @@ namespace AlteTor.Comms.Web {
         public XmlDocument GetXmlDocument() {
             XmlDocument docx = new XmlDocument();
             docx.XmlResolver = null;
-            docx.Load(Download());
+            String file = Download();
+            docx.Load(file);
+            File.Delete(file);
             return docx;
         }
         public String GetXml() {
