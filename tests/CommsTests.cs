@@ -53,7 +53,7 @@ namespace AlteTor.Tests
         }
 
         [Fact]
-        public void RecordsetSource_ReadsEveryRecordOnEachPass()
+        public void DataSources_ReadEveryRecordOnEachPass()
         {
             var ds = new AlteTor.COMProxy.Common.ComFactory().getDocumentDataSource(People());
             for (int pass = 0; pass < 2; pass++)
@@ -65,6 +65,14 @@ namespace AlteTor.Tests
                 Assert.Equal(new object[] { "Ann/0412 345 678", "Bob/+61 400 000 001" }, names);
             }
             Assert.Equal(2, ds.Count);
+            var xml = new System.Xml.XmlDocument();
+            xml.LoadXml("<?xml version=\"1.0\"?><people><p id=\"1\"><name>Ann</name><phone>0412</phone></p><p id=\"2\"><name>Bob</name><phone>0413</phone></p><p id=\"3\">Cy</p></people>");
+            var xs = DocumentDataSource.getDocumentDataSource(xml);
+            var read = new System.Collections.Generic.List<object>();
+            xs.Reset();
+            while (xs.MoveNext())
+                read.Add(xs.getValue("@id") + "/" + xs.getValue("name") + "/" + xs.getValue(1) + "/" + xs.getValue(0));
+            Assert.Equal(new object[] { "1/Ann/0412/Ann", "2/Bob/0413/Bob", "3///Cy" }, read);
         }
 
         [Fact]

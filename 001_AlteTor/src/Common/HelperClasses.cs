@@ -214,8 +214,8 @@ namespace AlteTor.Common
         /// <summary>
         /// This is the partial implementation of an xml document as a datasource
         /// Works only for shallow data, so data document must be a single seqeunces of elements with values.
-        /// it will iterate over the child nodes of the document element, returning the SelectSingleNode(name) on each document
-        /// i.e. to use this for anything meaningful, the element sought by name, and its value, will need to be converted to attributes at load time
+        /// it will iterate over the child nodes of the document element, returning the SelectSingleNode(name) on each one:
+        /// an attribute's value or an element's text
         /// </summary>
         /// <param name="xml"></param>
         public XMLDocumentDataSource(XmlDocument xml)
@@ -225,10 +225,10 @@ namespace AlteTor.Common
 
         internal XmlDocument Xml { get; set; }
         /// <summary>
-        /// Zero-based index into the document element's child nodes. Reset sets it to 0 and
-        /// MoveNext adds one.
+        /// Zero-based index into the document element's child nodes. It starts, and Reset sets
+        /// it, at -1, before the first child, and MoveNext adds one.
         /// </summary>
-        int CurrentChildPos { get; set; }
+        int CurrentChildPos { get; set; } = -1;
 
         /// <summary>
         /// Declared as a new member, not an override, so the Current reached through
@@ -257,7 +257,7 @@ namespace AlteTor.Common
                         case XmlNodeType.Attribute:
                             return ((XmlAttribute)node).Value;
                         case XmlNodeType.Element:
-                            return ((XmlElement)node).Value;
+                            return ((XmlElement)node).InnerText;
                         default:
                             return null;
                     }
@@ -273,10 +273,10 @@ namespace AlteTor.Common
         {
             // Zero-based, unlike the ADO overload. A missing child yields an empty string instead
             // of null.
-            XmlElement e = (XmlElement)Current.ChildNodes[i];
+            XmlNode e = Current.ChildNodes[i];
             if (e != null)
             {
-                return e.Value;
+                return e.InnerText;
             }
             else
                 return "";
@@ -284,21 +284,21 @@ namespace AlteTor.Common
 
         public override int Count
         {
-            // Counts the XmlDocument's own child nodes, such as the root element and any
-            // declaration, and MoveNext uses this as its bound.
-            get { return Xml.ChildNodes.Count; }
+            // Counts the document element's child nodes, the records, and MoveNext uses this as
+            // its bound.
+            get { return Xml.DocumentElement.ChildNodes.Count; }
         }
 
         public override void Reset()
         {
-            CurrentChildPos = 0;
+            CurrentChildPos = -1;
         }
 
         public override bool MoveNext()
         {
-            // Uses equality, so the position stops at Count. With a Count of 2, MoveNext from 0
-            // returns true twice and then false.
-            if (CurrentChildPos == this.Count)
+            // Stops at the last child. With a Count of 2, MoveNext from -1 returns true twice and
+            // then false.
+            if (CurrentChildPos + 1 == this.Count)
                 return false;
             else
             {
