@@ -21,13 +21,13 @@ namespace AlteTor.Tests
         [Fact]
         public void Template_ResolvesPercentTokensFromTheCurrentRecord()
         {
-            var template = new StandardMessageTemplate { To = "%Phone%", Subject = "Hi %Name%", Body = "Dear %Name%, call %Phone%." };
+            var template = new StandardMessageTemplate { To = "%Phone%", Subject = "Hi %Name%", Body = "Dear %Name%, call %Phone%. 10% off" };
             var ds = DocumentDataSource.getDocumentDataSource(People());
             ds.Reset();
             ds.MoveNext();
             ds.MoveNext();
             StandardMessage m = template.ResolveTokens(ds);
-            Assert.Equal("Dear Bob, call +61 400 000 001.", m.Body);
+            Assert.Equal("Dear Bob, call +61 400 000 001. 10% off", m.Body);
             Assert.Equal("Hi Bob", m.Subject);
             Assert.Equal("+61 400 000 001", m.To);
         }

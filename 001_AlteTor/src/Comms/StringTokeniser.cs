@@ -63,7 +63,8 @@ namespace AlteTor.Comms {
                     work = work.Substring(marker + TokenEnd.Length); 
                     String s = this.DataSource.getValue(name).ToString();
                     output += s; 
-                }
+                } else
+                    output += TokenStart;
             }
             output += work;
             return output;
