@@ -33,12 +33,12 @@ namespace AlteTor.Tests
         }
 
         [Fact]
-        public void Template_ReportsAMissingFieldInTheBody()
+        public void Template_ThrowsOnAMissingField()
         {
             var template = new StandardMessageTemplate { Body = "%Nope%" };
             var ds = DocumentDataSource.getDocumentDataSource(People());
             ds.MoveNext();
-            Assert.Contains("Here I am", template.ResolveTokens(ds).Body);
+            Assert.ThrowsAny<System.Exception>(() => template.ResolveTokens(ds));
         }
 
         [Theory]

@@ -43,8 +43,8 @@ namespace AlteTor.Comms {
                 rtn.To = st.ReplaceTokens(To);
                 rtn.Attachments = AttachmentFiles(BaseFolder, AttachmentMask, ds);
                 
-            } catch (Exception x) {
-                rtn.Body = rtn.Body + "\n" +  x.Message;
+            } catch (Exception) {
+                throw;
             }
             return rtn;
         }
