@@ -109,8 +109,8 @@ namespace AlteTor.Tests
             Assert.Equal(3, XDocument.Load(report).Descendants(XName.Get("Row", "urn:schemas-microsoft-com:office:spreadsheet")).Count());
             var soap = new SoapSource { Url = "http://services.example/airlines.asmx", SoapMethod = "GetAirline", SoapAction = "http://tempuri.org/GetAirline", SoapArgs = "<code>QF</code>" };
             Assert.Equal("Qantas", soap.GetXmlDocument().GetElementsByTagName("name")[0].InnerText);
-            var task = Task.Run(() => new httpSource { Url = "http://intranet.example/docs/price-list.csv", DestinationFileName = "/proc/prices.csv" }.Download());
-            Assert.Throws<AggregateException>(() => task.Wait(10000));   // a folder nobody may write to
+            for (int i = 0; i < 3; i++)   // a folder nobody may write to: an error each time, and the connection let go
+                Assert.Throws<AggregateException>(() => Task.Run(() => new httpSource { Url = "http://intranet.example/docs/price-list.csv", DestinationFileName = "/proc/prices.csv" }.Download()).Wait(10000));
         }
 
         [Fact]

@@ -168,7 +168,14 @@ namespace AlteTor.Comms.Web {
             // we may find that we're dumping a html page as teh response
             // which will ruin things
                 fireStatusChange("Downloading");            
-            FileStream output = targetStream(response);
+            FileStream output;
+            try {
+                output = targetStream(response);
+            } catch {
+                // the file cannot be made: let the connection go before saying so
+                response.Close();
+                throw;
+            }
             if (output != null) {
                 swExtensions.CopyTo(response.GetResponseStream(), output);
                 output.Close();
