@@ -21,24 +21,24 @@ namespace AlteTor.Tests
         [Fact]
         public void Template_ResolvesPercentTokensFromTheCurrentRecord()
         {
-            var template = new StandardMessageTemplate { To = "%Phone%", Subject = "Hi %Name%", Body = "Dear %Name%, call %Phone%." };
+            var template = new StandardMessageTemplate { To = "%Phone%", Subject = "Hi %Name%", Body = "Dear %Name%, call %Phone%. 10% off" };
             var ds = DocumentDataSource.getDocumentDataSource(People());
             ds.Reset();
             ds.MoveNext();
             ds.MoveNext();
             StandardMessage m = template.ResolveTokens(ds);
-            Assert.Equal("Dear Bob, call +61 400 000 001.", m.Body);
+            Assert.Equal("Dear Bob, call +61 400 000 001. 10% off", m.Body);
             Assert.Equal("Hi Bob", m.Subject);
             Assert.Equal("+61 400 000 001", m.To);
         }
 
         [Fact]
-        public void Template_ReportsAMissingFieldInTheBody()
+        public void Template_ThrowsOnAMissingField()
         {
             var template = new StandardMessageTemplate { Body = "%Nope%" };
             var ds = DocumentDataSource.getDocumentDataSource(People());
             ds.MoveNext();
-            Assert.Contains("Here I am", template.ResolveTokens(ds).Body);
+            Assert.ThrowsAny<System.Exception>(() => template.ResolveTokens(ds));
         }
 
         [Theory]
@@ -53,7 +53,7 @@ namespace AlteTor.Tests
         }
 
         [Fact]
-        public void RecordsetSource_ReadsEveryRecordOnEachPass()
+        public void DataSources_ReadEveryRecordOnEachPass()
         {
             var ds = new AlteTor.COMProxy.Common.ComFactory().getDocumentDataSource(People());
             for (int pass = 0; pass < 2; pass++)
@@ -65,6 +65,14 @@ namespace AlteTor.Tests
                 Assert.Equal(new object[] { "Ann/0412 345 678", "Bob/+61 400 000 001" }, names);
             }
             Assert.Equal(2, ds.Count);
+            var xml = new System.Xml.XmlDocument();
+            xml.LoadXml("<?xml version=\"1.0\"?><people><p id=\"1\"><name>Ann</name><phone>0412</phone></p><p id=\"2\"><name>Bob</name><phone>0413</phone></p><p id=\"3\">Cy</p></people>");
+            var xs = DocumentDataSource.getDocumentDataSource(xml);
+            var read = new System.Collections.Generic.List<object>();
+            xs.Reset();
+            while (xs.MoveNext())
+                read.Add(xs.getValue("@id") + "/" + xs.getValue("name") + "/" + xs.getValue(1) + "/" + xs.getValue(0));
+            Assert.Equal(new object[] { "1/Ann/0412/Ann", "2/Bob/0413/Bob", "3///Cy" }, read);
         }
 
         [Fact]

@@ -1,8 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using System.Net;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
 using System.Xml.Linq;
 using AlteTor.Common;
 using AlteTor.Comms;
@@ -21,6 +25,7 @@ namespace AlteTor.Tests
     {
         readonly Server server = new Server(Server.FreePort());
         readonly IWebProxy proxy = WebRequest.DefaultWebProxy;
+        readonly HttpListener far = new HttpListener();
 
         public WebTests() => WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:" + server.Port);
 
@@ -28,6 +33,17 @@ namespace AlteTor.Tests
         {
             WebRequest.DefaultWebProxy = proxy;
             server.Dispose();
+            far.Close();
+        }
+
+        // a far server of the test's own (a plain web server, an authenticating proxy), reached as the proxy
+        void Far(Func<HttpListenerContext, byte[]> answer)
+        {
+            int port = Server.FreePort();
+            far.Prefixes.Add($"http://*:{port}/");
+            far.Start();
+            new Thread(() => { try { while (true) { var c = far.GetContext(); byte[] b = answer(c); c.Response.OutputStream.Write(b, 0, b.Length); c.Response.Close(); } } catch (Exception) { } }) { IsBackground = true }.Start();   // ends as far closes
+            WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:" + port);
         }
 
         static ClickatellApiXML Gateway(string password = "sms-Pass-1") =>
@@ -45,6 +61,12 @@ namespace AlteTor.Tests
             Assert.Equal("61412345678", sent.To);
             Assert.Equal(sent.MsgID, (string)server.Sent[0].Attribute("id"));
             Assert.Equal(new[] { "Meeting at 10 & 50% +1", new string('x', 200) }, server.Sent.Select(m => m.Value));
+            // a gateway answering 200 OK: each reply is read (and let go), a fault thrown
+            Far(c => Encoding.UTF8.GetBytes(new StreamReader(c.Request.InputStream).ReadToEnd().Contains("wrong")
+                ? "<clickAPI><xmlErrorResp><fault>001, Authentication failed</fault></xmlErrorResp></clickAPI>" : "<clickAPI><sendMsgResp><apiMsgId>m1</apiMsgId><to>61412345678</to></sendMsgResp></clickAPI>"));
+            for (int i = 0; i < 3; i++)
+                Assert.Equal("m1", Gateway().Send(new StandardMessage { To = "61412345678", Body = "Hi" }).MsgID);
+            Assert.Throws<Exception>(() => Gateway("wrong").Send(new StandardMessage { To = "61412345678", Body = "Hi" }));
         }
 
         [Fact]
@@ -87,6 +109,39 @@ namespace AlteTor.Tests
             Assert.Equal(3, XDocument.Load(report).Descendants(XName.Get("Row", "urn:schemas-microsoft-com:office:spreadsheet")).Count());
             var soap = new SoapSource { Url = "http://services.example/airlines.asmx", SoapMethod = "GetAirline", SoapAction = "http://tempuri.org/GetAirline", SoapArgs = "<code>QF</code>" };
             Assert.Equal("Qantas", soap.GetXmlDocument().GetElementsByTagName("name")[0].InnerText);
+            for (int i = 0; i < 3; i++)   // a folder nobody may write to: an error each time, and the connection let go
+                Assert.Throws<AggregateException>(() => Task.Run(() => new httpSource { Url = "http://intranet.example/docs/price-list.csv", DestinationFileName = "/proc/prices.csv" }.Download()).Wait(10000));
+        }
+
+        [Fact]
+        public void WebSources_ReadPlainServersAndProxies()
+        {
+            // a server that names no file, gzips when asked, and a proxy that wants its credentials
+            Far(c =>
+            {
+                if (c.Request.Url.AbsolutePath == "/proxied.csv" && c.Request.Headers["Proxy-Authorization"] == null)
+                {
+                    c.Response.StatusCode = 407;
+                    c.Response.AddHeader("Proxy-Authenticate", "Basic realm=\"proxy\"");
+                }
+                byte[] text = Encoding.UTF8.GetBytes("Item " + c.Request.Url.AbsolutePath);
+                if (c.Request.Url.AbsolutePath != "/zipped.csv") return text;
+                c.Response.AddHeader("Content-Encoding", "gzip");
+                using (var m = new MemoryStream())
+                {
+                    using (var z = new GZipStream(m, CompressionMode.Compress)) z.Write(text, 0, text.Length);
+                    return m.ToArray();
+                }
+            });
+            Assert.Equal("Item /zipped.csv", File.ReadAllText(new httpSource { Url = "http://intranet.example/zipped.csv" }.Download()));
+            string a = new httpSource { Url = "http://intranet.example/a.csv" }.Download(), b = new httpSource { Url = "http://intranet.example/b.csv" }.Download();
+            Assert.Equal("Item /a.csv", File.ReadAllText(a));
+            Assert.Equal("Item /b.csv", File.ReadAllText(b));
+            int asked = 0;
+            var source = new httpSource { Url = "http://intranet.example/proxied.csv" };
+            source.ProxyCredentialsRequired += (object s, out bool retry) => { ((httpSource)s).SetProxyCredentials("proxyuser", "Proxy-1", ""); retry = ++asked < 3; };
+            Assert.Equal("Item /proxied.csv", File.ReadAllText(source.Download()));
+            Assert.Equal(1, asked);
         }
 
         [Fact]

@@ -21,6 +21,10 @@ namespace AlteTor.Comms.Web {
         private string pusername_;
         private string ppwd_;
         private string pdomain_;
+        // the shell runs files of these types as programs instead of opening them in an application,
+        // so a downloaded file (named by the server) of such a type is not started
+        private static readonly string[] programExtensions = { ".exe", ".com", ".bat", ".cmd", ".pif", ".scr", ".cpl", ".msi", ".msp",
+            ".hta", ".js", ".jse", ".vbs", ".vbe", ".wsf", ".wsh", ".ps1", ".jar", ".lnk", ".url", ".reg", ".inf", ".msc", ".application" };
         public httpSource() {
             Method = "get";
             Url = string.Empty;
@@ -124,6 +128,9 @@ namespace AlteTor.Comms.Web {
                     case "application/pdf":
                     filename = getTempFileName("pdf");
                     break;
+                    default:
+                    filename = getTempFileName("tmp");
+                    break;
                 }
             }
 
@@ -136,7 +143,7 @@ namespace AlteTor.Comms.Web {
                 try {
                     inuse = false;
                     target = File.Create(dest);
-                } catch  {
+                } catch when (File.Exists(dest)) {
                     dest = Path.Combine(destPath, string.Format("{0} ({1}){2}", filename, ++filecount, extn));
                     inuse = true;
                 }
@@ -161,7 +168,14 @@ namespace AlteTor.Comms.Web {
             // we may find that we're dumping a html page as teh response
             // which will ruin things
                 fireStatusChange("Downloading");            
-            FileStream output = targetStream(response);
+            FileStream output;
+            try {
+                output = targetStream(response);
+            } catch {
+                // the file cannot be made: let the connection go before saying so
+                response.Close();
+                throw;
+            }
             if (output != null) {
                 swExtensions.CopyTo(response.GetResponseStream(), output);
                 output.Close();
@@ -178,7 +192,7 @@ namespace AlteTor.Comms.Web {
         public String DownloadAndOpen() {
             String filename = Download();
             // look at the filename, and open it in the relevant application if we can
-            if (filename != string.Empty) {
+            if (filename != string.Empty && !programExtensions.Contains(Path.GetExtension(filename).ToLower())) {
                 fireStatusChange("Opening file");
                 Process.Start(filename);
             }
@@ -190,12 +204,12 @@ namespace AlteTor.Comms.Web {
             // opens a document and toss back a reference to the COM object
             // used with web pages etc
             String filename = Download();
-            if (filename != string.Empty) {
+            if (filename != string.Empty && !programExtensions.Contains(Path.GetExtension(filename).ToLower())) {
                 Process.Start(filename);
             }
             fireStatusChange("Completed");
             return
-                System.Runtime.InteropServices.Marshal.GetActiveObject(filename);
+                System.Runtime.InteropServices.Marshal.BindToMoniker(filename);
         }
         
         protected HttpWebResponse getResponse() {
@@ -351,6 +365,9 @@ namespace AlteTor.Comms.Web {
             req.Accept = "*/*";
             req.Headers.Add("Accept-Language", "en-AU");
             req.Headers.Add("Accept-Encoding", "gzip, deflate");
+            req.AutomaticDecompression = DecompressionMethods.GZip | DecompressionMethods.Deflate;
+            if (pusername_ != null && req.Proxy != null)
+                req.Proxy.Credentials = new NetworkCredential(pusername_, ppwd_, pdomain_);
 
             return req;
         }
