@@ -111,11 +111,6 @@ namespace AlteTor.Tests
             Assert.Equal("Qantas", soap.GetXmlDocument().GetElementsByTagName("name")[0].InnerText);
             for (int i = 0; i < 3; i++)   // a folder nobody may write to: an error each time, and the connection let go
                 Assert.Throws<AggregateException>(() => Task.Run(() => new httpSource { Url = "http://intranet.example/docs/price-list.csv", DestinationFileName = "/proc/prices.csv" }.Download()).Wait(10000));
-        }
-
-        [Fact]
-        public void WebSources_ReadPlainServersAndProxies()
-        {
             // a server that names no file, gzips when asked, and a proxy that wants its credentials
             Far(c =>
             {
