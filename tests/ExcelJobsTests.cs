@@ -88,14 +88,18 @@ namespace AlteTor.Tests
             ((Excel.ChartObject)data.ChartObjects("Chart 1")).Activate();
             new SendToWord(app) { TargetDocument = doc }.Send();
             Assert.Contains("\"Data![" + wb.Name + "]Data Chart 1\" \\p", Code(Last(doc)));
+            new SendToWord(data.ChartObjects(1).Chart) { TargetDocument = doc }.Send(); // given the chart: its workbook is found
+            Assert.Contains(" " + path + " \"Data![" + wb.Name + "]Data Chart 1\"", Code(Last(doc)));
+            data.Shapes.AddFormControl(Excel.XlFormControl.xlDropDown, 0, 0, 40, 15).Select();
+            new SendToWord(app) { TargetDocument = doc }.Send(); // a shape but no picture: nothing to link
 
             data.Shapes.Item("Picture 1").Select();
             new SendToWord(app) { TargetDocument = doc }.Send();
             Assert.Contains(" Data!Picture_Picture_1 \\p", Code(Last(doc)));
             Assert.Equal("=pictureRange($A$1,\"Picture 1\")", (string)data.Names.Item("Picture_Picture_1").RefersTo);
-            Assert.Equal(5, doc.Fields.Count);
+            Assert.Equal(6, doc.Fields.Count);
             AddinHost.Click(module, "btnSendToWord"); // the running-Word lookup finds no Word here: nothing sent
-            Assert.Equal(5, doc.Fields.Count);
+            Assert.Equal(6, doc.Fields.Count);
         }
 
         [Fact]
@@ -174,6 +178,9 @@ namespace AlteTor.Tests
                 (string)wb.Connections["Sales DB"].OLEDBConnection.CommandText);
             Assert.Equal("OLEDB;Provider=SQLNCLI11;Server=srv1;Database=parts;Trusted_Connection=yes", (string)wb.Connections["Parts"].OLEDBConnection.Connection);
             Assert.Equal(Excel.XlCalculation.xlCalculationAutomatic, app.Calculation);
+            wb.Names.Add("Zone", "=9"); // {Zone} now a name that is no range: Sales DB fails, said so once Parts is refreshed
+            Assert.ThrowsAny<Exception>(() => AddinHost.Click(module, "btnRefreshPivots"));
+            Assert.Equal((1, 2), (wb.Connections["Sales DB"].RefreshCount, wb.Connections["Parts"].RefreshCount));
         }
 
         [Fact]
@@ -194,6 +201,10 @@ namespace AlteTor.Tests
             AddinHost.Click(module, "adxListDPTRefresh");
             AddinHost.Click(module, "adxDPTRefreshDropdown");
             Assert.Equal(2, wb.Connections["Parts"].RefreshCount);
+            wb.Names.Add("Zone", "=9");
+            Sheet(wb, "Pivot").get_Range("A5").Select();
+            Assert.ThrowsAny<Exception>(() => AddinHost.Click(module, "adxDPTRefreshx")); // a failed refresh is no success
+            Assert.True(app.ScreenUpdating);
         }
 
         [Fact]
@@ -235,6 +246,8 @@ namespace AlteTor.Tests
             vm.SelectedIndex = 1;
             vm.CloneCurrentCommand.Execute(null);
             Assert.Equal(2, vm.SelectedIndex);
+            vm.CloneCurrentCommand.Execute(null); // the copy, not yet applied, copied again
+            Assert.Equal("Parts (copy) (copy)", vm.ConnectionInfos[3].Name);
             vm.RefreshAllCommand.Execute(null);
             Assert.EndsWith("*/select * from parts", (string)wb.Connections["Parts (copy)"].OLEDBConnection.CommandText);
             Assert.Contains("Database=archive", (string)wb.Connections["Parts"].OLEDBConnection.Connection);
@@ -274,11 +287,18 @@ namespace AlteTor.Tests
             again.Apply();
             Assert.False(wb.Names.tryGetName("Names", out _));
             Assert.Equal("=Table_Parts[PartName]", (string)wb.Names.Item("PartList_").RefersTo);
+
+            (app, module, wb) = Open(Book.Replace("s:PartName", "s:Part Name")); // a header with a space: names take an underscore
+            var spaced = new ListObjectMappings((Excel.ListObject)Sheet(wb, "Data").ListObjects["Table_Parts"]);
+            spaced.SetDefaults();
+            spaced.CreateIndexer();
+            Assert.Equal("=INDEX(Part_NameList,PartsIndex)", Sheet(wb, "Data").get_Range("SelectedPart_Name").Formula);
         }
 
         [Theory]
         [InlineData("OLEDB;Provider=SQLOLEDB;Data Source=s;Initial Catalog=d;Integrated Security=SSPI", "s", "d", true, "OLEDB;Provider=SQLOLEDB;Data Source=s;Initial Catalog=d;Integrated Security=SSPI")]
-        [InlineData("OLEDB;Provider=SQLOLEDB;Data Source=s;Initial Catalog=d;User ID=u", "s", "d", false, "OLEDB;Provider=SQLOLEDB;Data Source=s;Initial Catalog=d")]
+        [InlineData("OLEDB;Provider=SQLOLEDB;Data Source=s;Initial Catalog=d;User ID=u", "s", "d", false, "OLEDB;Provider=SQLOLEDB;Data Source=s;Initial Catalog=d;User ID=u")]
+        [InlineData("OLEDB;Provider=SQLNCLI11;Server=s;Database=d;Trusted_Connection=no;User ID=u", "s", "d", false, "OLEDB;Provider=SQLNCLI11;Server=s;Database=d;Trusted_Connection=no;User ID=u")]
         [InlineData("OLEDB;Provider=SQLNCLI10;Server=s;Extended Properties=\"Database=d;Trusted_Connection=yes\"", "s", "d", true, "OLEDB;Provider=SQLNCLI10;Server=s;Database=d;Trusted_Connection=yes")]
         [InlineData("OLEDB;Provider=Microsoft.ACE.OLEDB.12.0;Data Source=C:\\a.accdb", "C:\\a.accdb", "", false, "OLEDB;Provider=Microsoft.ACE.OLEDB.12.0;Data Source=C:\\a.accdb")]
         [InlineData("ODBC;Provider=SQLOLEDB;Data Source=s;Initial Catalog=d", "s", "d", false, "ODBC;Provider=SQLOLEDB;Data Source=s;Initial Catalog=d")]
@@ -319,6 +339,12 @@ namespace AlteTor.Tests
             Assert.Equal(new[] { "Data!LinkedRange10", "Data!LinkedRange10", "Data!LinkedRange9" },
                 doc.Fields.Cast<Word.Field>().Select(f => Code(f).Split(' ')[4]));
             Assert.Equal("North", doc.Fields[3].Result.Text);
+
+            app.Functions["PVTableRange1"] = a => new PivotMiner().PVTableRange1((Excel.Range)a[0]);
+            Sheet(wb, "Pivot").get_Range("A5").Select();
+            new SendToWord(app) { TargetDocument = doc, ExcelName = "PivotTop" }.Send(); // a name not yet defined is given to the anchor
+            Assert.Equal("=PVTableRange1(PivotTop)", (string)Sheet(wb, "Pivot").Names.Item("Sales_TableRange1").RefersTo);
+            Assert.Equal(60, Last(doc).Result.InlineShapes[1].Height);
         }
     }
 }

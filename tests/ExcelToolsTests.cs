@@ -196,6 +196,8 @@ namespace AlteTor.Tests
             AddinHost.Click(module, "btnDynamise");                            // no chart selected: nothing asked
             Assert.Empty(app.Prompts);
             Chart(wb, 1).Select();
+            AddinHost.Click(module, "btnDynamise");                            // Cancel: nothing named
+            Assert.False(wb.Names.tryGetName("Data_Chart_1Labels", out _));
             app.InputBoxAnswers.Enqueue("start");
             app.InputBoxAnswers.Enqueue("size");
             AddinHost.Click(module, "btnDynamise");
@@ -246,6 +248,8 @@ namespace AlteTor.Tests
             Assert.Equal("\"Sales\"|(Data!$A$2:$A$3,Data!$A$5)|{10,12,14}|1|dptSeriesDataMultipleRange|dptSeriesDataArray", Parts(first));
             builder.GetMethod("Apply").Invoke(first, null);
             Assert.Equal(grouped, c.SeriesCollection(1).Formula);                // written back whole
+            Assert.Equal("Data!$C$1|Data!$A$2:$A$5|Data!$C$2:$C$5|2|dptSeriesDataRange|dptSeriesDataRange", Parts(Activator.CreateInstance(builder, c, 2)));
+            c.SeriesCollection(2).Formula = "=SERIES(Data!$C$1,Data!$A$2:$A$5,Data!$C$2:$C$5,2,Data!$B$2:$B$5)"; // a bubble chart's sizes last
             Assert.Equal("Data!$C$1|Data!$A$2:$A$5|Data!$C$2:$C$5|2|dptSeriesDataRange|dptSeriesDataRange", Parts(Activator.CreateInstance(builder, c, 2)));
             c.ChartType = Excel.XlChartType.xlSurface;                          // no SERIES formula to read: every part unset
             Assert.Equal("|||0|dptSeriesDataRange|dptSeriesDataRange", Parts(Activator.CreateInstance(builder, c, 2)));

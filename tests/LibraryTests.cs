@@ -100,6 +100,7 @@ namespace AlteTor.Tests
                 Assert.Equal(new[] { "Ann/10/7", "Bob/2.5/8", "Cy/4/9" }, rows);
             }
             Assert.Throws<System.Runtime.InteropServices.COMException>(() => ds.getValue("Nope"));
+            Assert.Equal(("Ann", ""), (r.Worksheet.CellValue(2, 2), r.Worksheet.CellValue(9, 9))); // an empty cell reads as ""
         }
 
         [Fact]

@@ -262,12 +262,13 @@ namespace AlteTor.Tests
                 (w.Auto, w.RenderFormat, w.FormatSwitch, w.Style, w.MergeCharFormat));     // the last format switch wins
             Assert.Equal("Book.xlsx", w.SourceName);
 
-            // a chart item carries the book and sheet before the chart's name; a sheet alone is a chart too
+            // a chart item carries the book and sheet before the chart's name; a sheet alone is a chart sheet, written back as read
             w = Load(" LINK Excel.Sheet.12 C:\\\\d\\\\Book.xlsx \"Sheet1![Book.xlsx]Sheet1 Chart 1\" \\p ");
             Assert.Equal(("Sheet1", "Chart 1", "Chart", WordLinkField.wordRenderFormat.wlfPicture, WordLinkField.wordFormatSwitch.wfsUnspecified, false),
                 (w.Sheet, w.ExcelName, w.ExcelType, w.RenderFormat, w.FormatSwitch, w.Auto));
             w = Load(" LINK Excel.Sheet.12 C:\\\\d\\\\Book.xlsx Sheet2 \\a \\b ");
-            Assert.Equal(("Sheet2", "", "Chart", WordLinkField.wordRenderFormat.wlfBitmap), (w.Sheet, w.ExcelName, w.ExcelType, w.RenderFormat));
+            Assert.Equal(("", "Sheet2", "Chart", WordLinkField.wordRenderFormat.wlfBitmap), (w.Sheet, w.ExcelName, w.ExcelType, w.RenderFormat));
+            Assert.Equal("Excel.Sheet.12 C:\\\\d\\\\Book.xlsx \vSheet2", w.FieldCode());
 
             // another class: the third part is a bookmark, written back as the item
             w = Load(" LINK Word.Document.12 C:\\\\d\\\\Notes.docx Intro \\a \\t ");

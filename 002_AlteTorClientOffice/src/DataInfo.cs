@@ -4,7 +4,8 @@
  * strips the prefix, parses the rest into the shared builder sb and fills the fields. Reading it
  * builds a fresh OLE DB string from the fields and puts the prefix back. The provider decides the
  * key names: Native Client providers use Server, Database and Trusted_Connection, ACE and Jet only
- * Data Source, and all others Data Source, Initial Catalog and Integrated Security.
+ * Data Source, and all others Data Source, Initial Catalog and Integrated Security. A SQL login
+ * (no trusted connection) keeps its User ID.
  */
 using System;
 using System.Collections.Generic;
@@ -104,6 +105,8 @@ namespace AlteTor.Client.Office
                     sb["Server"] = Server;
                     sb["Database"] = Database;
                     sb["Trusted_Connection"] = TrustedConnection ? "yes" : "no";
+                    if (!TrustedConnection && !string.IsNullOrEmpty(User))
+                        sb["User ID"] = User;
                 }
                 else
                 {
@@ -123,6 +126,8 @@ namespace AlteTor.Client.Office
                             sb["Initial Catalog"] = Database;
                             if (TrustedConnection)
                                 sb["Integrated Security"] = "SSPI";
+                            else if (!string.IsNullOrEmpty(User))
+                                sb["User ID"] = User;
                             break;
                     }
                 }
@@ -165,6 +170,7 @@ namespace AlteTor.Client.Office
                 Server = NativeClient ? getsbkey("Server") : sb.DataSource;
                 Database = NativeClient ? getsbkey("Database") : getsbkey("Initial Catalog");
                 TrustedConnection = NativeClient ? getsbkey("Trusted_Connection") == "yes" : getsbkey("Integrated Security") == "SSPI";
+                User = getsbkey("User ID");
             }
         } 
 #endregion

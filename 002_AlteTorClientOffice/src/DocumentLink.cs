@@ -238,7 +238,9 @@ namespace AlteTor.Client.Office
                         // close workbooks we created
                         oxw.Close();
                     }
+                    oxw.Dispose();
                 }
+                xla.Dispose();
             }
         }
         /// <summary>

@@ -103,10 +103,12 @@ namespace AlteTor.Client.Office
 
         public void DoDynamise()
         {
-            // acquire inputs
-           StartRangeName = wk.Application.InputBox("Defined name for the Start offset");
+            // acquire inputs; Cancel answers false, which leaves the chart as it is
+           StartRangeName = wk.Application.InputBox("Defined name for the Start offset") as string;
+           if (StartRangeName == null) return;
 
-               SizeRangeName = wk.Application.InputBox("Defined name for the array size (number of points)");
+               SizeRangeName = wk.Application.InputBox("Defined name for the array size (number of points)") as string;
+               if (SizeRangeName == null) return;
 
                Dynamise();
             

@@ -82,8 +82,10 @@ namespace AlteTor.Client.Office
                     {
                         if (Created)
                         {
+                            // the window handle is read before Quit, while Excel still answers
+                            IntPtr hWnd = (IntPtr)oxl_.Hwnd;
                             oxl_.Quit();
-                            kill();
+                            kill(hWnd);
                         }
                         if (Marshal.IsComObject(oxl_)) Marshal.ReleaseComObject(oxl_);
                     }
@@ -101,13 +103,12 @@ namespace AlteTor.Client.Office
         #endregion
         #endregion
 
-        private void kill()
+        private void kill(IntPtr hWnd)
         {
             // windows wirtual process explit code attaches excel to a window
             // this allows the application to be killed
             // (without this, the spreadsheet process hangs around and consumes resources)
             int k = 0;
-            IntPtr hWnd = (IntPtr)oxl_.Hwnd;
             System.Diagnostics.Process p = null;
             try
             {

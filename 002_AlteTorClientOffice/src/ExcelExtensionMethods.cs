@@ -77,8 +77,10 @@ namespace AlteTor.Client.Office
             try
             {
                 Workbook wk = wsh.Parent as Workbook;
-                // local version of the name in question is named Sheetname!param_low
-                namex = wk.Names.Item(wsh.Name + "!" + name);
+                // local version of the name in question is named Sheetname!param_low,
+                // or 'Sheet name'!param_low when the sheet name holds a space
+                string sn = wsh.Name.Contains(" ") ? "'" + wsh.Name + "'" : wsh.Name;
+                namex = wk.Names.Item(sn + "!" + name);
 
             }
             catch

@@ -19,7 +19,7 @@ namespace AlteTor.Client.Office
 
         public static string CellValue(this Worksheet sh, int Row, int Col)
         {
-            return sh.Range[sh.Cells[Row, Col]].Value.ToString();
+            return Convert.ToString((object)sh.Range[sh.Cells[Row, Col]].Value);
         }
 
         public static string NameAsString(this Range r)

@@ -160,9 +160,9 @@ namespace AlteTor.Client.Office
                 {
                     ListColumn lc = ListObject.ListColumns[lcm.ColumnName];
                     // The cell directly above each mapped header is named "Selected" plus the
-                    // column name.
+                    // column name, its spaces made underscores as a name needs.
                     r = lc.Range.Cells[1, 1].Offset[-1, 0];
-                    li.Names.Add("Selected" + lcm.ColumnName, r);
+                    li.Names.Add("Selected" + lcm.ColumnName.Replace(" ", "_"), r);
 
                     // Shows the value at the chosen position of the mapped column, e.g.
                     // =INDEX(PartNameList,PartsIndex).
@@ -222,13 +222,13 @@ namespace AlteTor.Client.Office
             {
                 // "ID" is matched with case, while the other suffixes are matched without it.
                 // Every matching column is given Mapping ColumnName plus "List", such as
-                // "PartCodeList", even if a mapping is already set.
+                // "PartCodeList" ("Part_CodeList" for "Part Code"), even if a mapping is already set.
                 if (lcm.ColumnName.EndsWith("ID") || 
                     lcm.ColumnName.ToLower().EndsWith("code") ||
                     lcm.ColumnName.ToLower().EndsWith("name")
                     || lcm.ColumnName.ToLower().EndsWith("desc")
                     )
-                    lcm.Mapping = lcm.ColumnName + "List";
+                    lcm.Mapping = lcm.ColumnName.Replace(" ", "_") + "List";
             }
         }
         /// <summary>

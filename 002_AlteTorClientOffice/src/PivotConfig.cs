@@ -253,7 +253,8 @@ namespace AlteTor.Client.Office
             }
             catch
             {
-
+                // the caller is told the pivot is left half done
+                throw;
             }
             finally
             {
@@ -296,7 +297,8 @@ namespace AlteTor.Client.Office
             }
             catch
             {
-
+                // the caller is told the pivot is left half done
+                throw;
             }
             finally
             {

@@ -167,6 +167,8 @@ namespace AlteTor.Client.Office
             ExcelApp = cht.Application;
             ChartToLink = cht;
             RangeToLink = null;
+            // an embedded chart's parent is its ChartObject on a worksheet, a chart sheet's the workbook
+            Workbook = cht.Parent is Excel.ChartObject ? cht.Parent.Parent.Parent : cht.Parent;
             SelectionType = SelectionTypeEnum.seltypeChart;
             WordApp = getRunningWord();
 
@@ -277,8 +279,8 @@ namespace AlteTor.Client.Office
         /// <summary>
         /// The target is resolved lazily. An explicitly set TargetDocument is used as it is;
         /// otherwise Word is looked up again, because it may have started after construction, and
-        /// its active document is taken. If no Word instance or document is found, the method
-        /// returns without linking anything.
+        /// its active document is taken. If no Word instance or document is found, or the selection
+        /// is a shape other than a picture, the method returns without linking anything.
         /// </summary>
         public void Send()
         {
@@ -288,7 +290,9 @@ namespace AlteTor.Client.Office
             switch (SelectionType)
             {
                 case SelectionTypeEnum.seltypeSingleCell:
-                    LinkSingleCellRange(RangeToLink, TargetDocument);
+                    // a selected shape that is not a picture leaves no range to link
+                    if (RangeToLink != null)
+                        LinkSingleCellRange(RangeToLink, TargetDocument);
                     break;
                 case SelectionTypeEnum.seltypeRange:
                     LinkRange(RangeToLink, TargetDocument);
@@ -445,15 +449,14 @@ namespace AlteTor.Client.Office
 
         private void LinkPivotTable(Excel.PivotTable pv, Word.Document odoc)
         {
-            // The anchor r is the top-left cell of TableRange1. When no name was supplied,
-            // ApplyDefaultName names that cell and the result is stored back in ExcelName, so
-            // later links from this instance reuse it.
+            // The anchor r is the top-left cell of TableRange1. ApplyDefaultName names that cell,
+            // with the name supplied if it has none yet, and the result is stored back in
+            // ExcelName, so later links from this instance reuse it.
             string pvname = pv.Name;
             // name for linking wil be based an excell name for the first cell
             Excel.Range r = pv.TableRange1.Cells[1,1] as Excel.Range;
             // in this context, don't use the pivot table name for the name
-            if (ExcelName == string.Empty)
-                ExcelName = ApplyDefaultName(r, ExcelName);
+            ExcelName = ApplyDefaultName(r, ExcelName);
 
             // link by default to
             // use the excell name (eg Sheet1!RANGE1) as the destination name

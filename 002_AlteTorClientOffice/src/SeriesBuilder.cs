@@ -115,8 +115,9 @@ namespace AlteTor.Client.Office
             formula = formula.Substring(j);
             formula = formula.Substring(formula.IndexOf(",") + 1);
             // What remains is the plot order followed by the formula's closing ")", which is cut
-            // off before conversion, so "1)" yields 1.
-            sZ = formula.Substring(0, formula.Length - 1);
+            // off before conversion, so "1)" yields 1; a bubble chart's sizes part after a comma
+            // is cut off too, so "1,Sheet1!$C$2:$C$5)" yields 1.
+            sZ = formula.Substring(0, formula.Length - 1).Split(',')[0];
             PlotOrder = Convert.ToInt16(sZ);
         }
 

@@ -71,7 +71,7 @@ namespace AlteTor.Client.Office
                     return doc;
                 }
             }
-            catch { }
+            catch { throw; }
             return null;
         }
 

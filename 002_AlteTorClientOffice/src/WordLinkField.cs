@@ -271,6 +271,9 @@ namespace AlteTor.Client.Office
                     // this is tricky because we can't immediately tell if the mfld is bookmark or excel query
                     // for now default to table
                     ExcelType =  (ExcelName == string.Empty) ? "Chart" : "Table";
+                    // an item that is a sheet alone, as a chart sheet's link is, takes the form
+                    // the chart sheet branch of FieldCode writes back: the name with no sheet
+                    if (ExcelName == string.Empty) { ExcelName = Sheet; Sheet = string.Empty; }
                 }
             }
             else

@@ -15,6 +15,9 @@ namespace AlteTor.Client.Office
         {
             try
             {
+                // a Word the user has closed since leaves a dead reference: find or start Word again
+                if (w != null)
+                    try { bool v = w.Visible; } catch { w = null; }
                 // open word.application
                 if (w == null)
                 {

@@ -126,6 +126,9 @@ namespace AlteTor.Client.Office
             }
             catch
             {
+                // the caller is told: a connection not made or not refreshed is no success
+                ParentWorkbook.Application.ScreenUpdating = true;
+                throw;
             }
             finally
             {
@@ -174,7 +177,7 @@ namespace AlteTor.Client.Office
 
         public WorkbookConnectionInfo Clone()
         {
-            string newname = WorkbookConnection.Name + " (copy)" ;
+            string newname = Name + " (copy)" ;
             return new WorkbookConnectionInfo(ParentWorkbook) { Name = newname, ConnectionString = this.ConnectionString, Command = Command };
         }
         private string getCommandModel(string cmdin)

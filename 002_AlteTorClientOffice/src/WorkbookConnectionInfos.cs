@@ -65,6 +65,7 @@ namespace AlteTor.Client.Office
         {
             Application xl = ParentWorkbook.Application;
             XlCalculation calcOption = xl.Calculation;
+            Exception failed = null;
             try
             {
                 xl.Calculation = XlCalculation.xlCalculationManual;
@@ -72,13 +73,14 @@ namespace AlteTor.Client.Office
                 foreach (WorkbookConnectionInfo ci in this)
                 {
                     xl.StatusBar = string.Format("Refreshing connection {0} of {1} ({2})...", i, this.Count, ci.Name);
-                    ci.Refresh();
+                    // a connection that fails is reported once the others are refreshed
+                    try { ci.Refresh(); } catch (Exception ex) { if (failed == null) failed = ex; }
                     i++;
                 }
             }
             catch (Exception ex)
             {
-
+                failed = ex;
             }
             finally
             {
@@ -87,6 +89,8 @@ namespace AlteTor.Client.Office
                 xl.Calculation = calcOption;
                 xl.Calculate();
             }
+            if (failed != null)
+                throw failed;
 
 
         }
