@@ -25,6 +25,9 @@ namespace AlteTor.Comms.Web {
         // so a downloaded file (named by the server) of such a type is not started
         private static readonly string[] programExtensions = { ".exe", ".com", ".bat", ".cmd", ".pif", ".scr", ".cpl", ".msi", ".msp",
             ".hta", ".js", ".jse", ".vbs", ".vbe", ".wsf", ".wsh", ".ps1", ".jar", ".lnk", ".url", ".reg", ".inf", ".msc", ".application" };
+        private static bool opensAsDocument(String filename) {
+            return filename != string.Empty && !programExtensions.Contains(Path.GetExtension(filename).ToLower());
+        }
         public httpSource() {
             Method = "get";
             Url = string.Empty;
@@ -192,7 +195,7 @@ namespace AlteTor.Comms.Web {
         public String DownloadAndOpen() {
             String filename = Download();
             // look at the filename, and open it in the relevant application if we can
-            if (filename != string.Empty && !programExtensions.Contains(Path.GetExtension(filename).ToLower())) {
+            if (opensAsDocument(filename)) {
                 fireStatusChange("Opening file");
                 Process.Start(filename);
             }
@@ -204,7 +207,7 @@ namespace AlteTor.Comms.Web {
             // opens a document and toss back a reference to the COM object
             // used with web pages etc
             String filename = Download();
-            if (filename != string.Empty && !programExtensions.Contains(Path.GetExtension(filename).ToLower())) {
+            if (opensAsDocument(filename)) {
                 Process.Start(filename);
             }
             fireStatusChange("Completed");
