@@ -110,11 +110,11 @@ namespace AlteTor.Scholar.AirData
 					System.Console.WriteLine(line);
 					if (line.StartsWith("[ Flight ]"))
 					{
-						int leg = line.IndexOf("(");
+						int paren = line.IndexOf("(");
 						int fnum = line.IndexOf("#");
 						int cname = "[ Flight ]".Length;
-						string carrier_name = line.Substring(cname, leg - cname).Trim();
-						string carrier_code = line.Substring(leg + 1, 2);
+						string carrier_name = line.Substring(cname, paren - cname).Trim();
+						string carrier_code = line.Substring(paren + 1, 2);
 						string flight_number = line.Substring(fnum + 1).Trim().Split(' ')[0];
 
 						xflight = (System.Xml.XmlElement)XmlResult.SelectSingleNode(
