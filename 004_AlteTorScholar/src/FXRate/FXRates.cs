@@ -59,7 +59,7 @@ namespace AlteTor.Scholar.FXRate
                 {
                     if (i == j)
                         continue;
-                    string fromPage = Currencies[i];
+                    string fromCurr = Currencies[i];
                     string query = string.Format("amount=1&avg_type=Month&start_month={0}&start_year={1}&end_month={2}&end_year={3}&base_2=&codes=&interbank=0&Submit=Get+Table&format=CSV",
                      FromMonth,
                      FromYear,
@@ -70,7 +70,7 @@ namespace AlteTor.Scholar.FXRate
 
                     HtmlDocument resultDoc = webUtilities.getPostResponsePage(URL, query);
 
-                    xmlText += parsePage(resultDoc, fromPage);
+                    xmlText += parsePage(resultDoc, fromCurr);
 
                 }
             }
@@ -85,7 +85,7 @@ namespace AlteTor.Scholar.FXRate
 
             for (int i = 0; i < Currencies.Count; i++)
             {
-                string fromPage = Currencies[i];
+                string fromCurr = Currencies[i];
                 string query = string.Format("amount=1&avg_type=Month&start_month={0}&start_year={1}&end_month={2}&end_year={3}&base_2=&codes=&interbank=0&Submit=Get+Table&format=CSV",
                  FromMonth,
                  FromYear,
@@ -102,7 +102,7 @@ namespace AlteTor.Scholar.FXRate
 
                 HtmlDocument resultDoc = webUtilities.getPostResponsePage(URL, query);
 
-                xmlText += parsePage(resultDoc, fromPage);
+                xmlText += parsePage(resultDoc, fromCurr);
             }
             xmlText = "<FXTable>" + xmlText + "</FXTable>";
 
