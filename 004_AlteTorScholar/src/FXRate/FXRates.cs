@@ -144,11 +144,11 @@ namespace AlteTor.Scholar.FXRate
                             tempyear++;
                         }
                     }
-                    string[] s2 = resultLines[j].Split(new char[] { ',' });
+                    string[] fields = resultLines[j].Split(new char[] { ',' });
                     xmlText += string.Format("<FXR y=\"{0}\" m=\"{1}\" r=\"{2}\"/>",
                                     tempyear,
                                     tempmonth,
-                                    s2[1]);                                        
+                                    fields[1]);                                        
                 }
                 xmlText += "</FX>";
             }
