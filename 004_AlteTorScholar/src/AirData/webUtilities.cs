@@ -11,9 +11,9 @@ namespace AlteTor.Scholar.AirData
     {
         public static HtmlDocument postASPNETForm(HtmlDocument ohtml, string URL, Dictionary<string,string> dic ) 
         {
-            HtmlNode nxthtml;
-            nxthtml = ohtml.GetElementbyId("aspnetForm");
-            foreach (HtmlNode htmlNode in nxthtml.SelectNodes("//input|//select"))
+            HtmlNode form;
+            form = ohtml.GetElementbyId("aspnetForm");
+            foreach (HtmlNode htmlNode in form.SelectNodes("//input|//select"))
             {
                 string name = htmlNode.GetAttributeValue("name","");
                 if (dic.ContainsKey(name))
