@@ -290,7 +290,6 @@ namespace AlteTor.Comms.Web {
             while (needData) {
                 needData = false;
                 HttpWebRequest req = null;
-                HttpWebResponse opResp = null;
 
                 try {
                     byte[] bytes = System.Text.Encoding.UTF8.GetBytes(PostData);
@@ -314,8 +313,7 @@ namespace AlteTor.Comms.Web {
                     os.Write(bytes, 0, bytes.Length);
                     os.Close();
                     req.KeepAlive = true;
-                    opResp = req.GetResponse() as HttpWebResponse;
-                    return opResp;
+                    return req.GetResponse() as HttpWebResponse;
 
 
                 } catch (WebException wEx) {
