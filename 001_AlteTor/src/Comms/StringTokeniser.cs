@@ -61,8 +61,7 @@ namespace AlteTor.Comms {
                 if ((marker = work.IndexOf(TokenEnd)) > -1) {
                     String name = work.Substring(0, marker);
                     work = work.Substring(marker + TokenEnd.Length); 
-                    String s = this.DataSource.getValue(name).ToString();
-                    output += s; 
+                    output += this.DataSource.getValue(name).ToString();
                 } else
                     output += TokenStart;
             }
