@@ -55,17 +55,17 @@ namespace AlteTor.Client.Office
               
             StringBuilder mthlist = new StringBuilder();
 
-            int startPeriod;
+            int startYear;
 
             // if N is 12 as at February 2013, we want to go back to April 2012 
             //
 
             int mthcntr = FinYear * 12 + FinPeriod - N + 1; // last month in period is first counter
-            startPeriod = (mthcntr - 1) / 12;  // should be year
-            mthcntr = mthcntr - startPeriod * 12;  // should be first period in start year
-            for (int y = startPeriod; y <= FinYear; y++)
+            startYear = (mthcntr - 1) / 12;  // should be year
+            mthcntr = mthcntr - startYear * 12;  // should be first period in start year
+            for (int y = startYear; y <= FinYear; y++)
             {
-                int sp = y == startPeriod ? mthcntr : 1;
+                int sp = y == startYear ? mthcntr : 1;
                 int ep = y == FinYear ? FinPeriod : 12;
                 object mvt = CrDb(pivotTableRange, "", y, sp, ep, AccountLevel
                                 , ItemName, credit);
@@ -206,22 +206,22 @@ namespace AlteTor.Client.Office
 
             int i = (int)ratetable.Application.WorksheetFunction.Match((object)total, ratetable.Columns[1], (object)1);
 
-            double rate = 0;
+            double withheld = 0;
             double week = 0;
             double X = 0;
-            object[,] zz = (object[,])ratetable.Value2;
+            object[,] table = (object[,])ratetable.Value2;
           
             for (int j = 2; j <= i; j++)
             {
-                week = (double)zz[j, 1] - (double)zz[j - 1, 1];
-                X = (double)zz[j - 1, 2];
-                rate = rate + week * X;
+                week = (double)table[j, 1] - (double)table[j - 1, 1];
+                X = (double)table[j - 1, 2];
+                withheld = withheld + week * X;
             }
 
-            week = total - (double)zz[i, 1];
-            X = (double)zz[i, 2];
-            rate = rate + week * X;
-            return rate;
+            week = total - (double)table[i, 1];
+            X = (double)table[i, 2];
+            withheld = withheld + week * X;
+            return withheld;
 
 
         }
