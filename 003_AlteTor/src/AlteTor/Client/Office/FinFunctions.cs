@@ -204,7 +204,7 @@ namespace AlteTor.Client.Office
             else
                 total = Convert.ToDouble(salary);
 
-            int i = (int)ratetable.Application.WorksheetFunction.Match((object)total, ratetable.Columns[1], (object)1);
+            int i = (int)ratetable.Application.WorksheetFunction.Match(total, ratetable.Columns[1], 1);
 
             double withheld = 0;
             double week = 0;

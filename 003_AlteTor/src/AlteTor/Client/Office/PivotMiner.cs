@@ -57,7 +57,7 @@ namespace AlteTor.Client.Office
             PivotTable pv = getpv(ro);
 
             if (pv == null)
-                return (ADXxlCVError)ADXxlCVError.xlErrNA;
+                return ADXxlCVError.xlErrNA;
           
             PivotField pvfld;
  
@@ -69,7 +69,7 @@ namespace AlteTor.Client.Office
             // get the caller.
             // the shape of the results follows the calling range
             
-            var app = (Application)pv.Application;
+            var app = pv.Application;
             object ocaller = app.get_Caller(Type.Missing);
             string[,] results = new string[p, 1];
             bool vert = true;
@@ -138,7 +138,7 @@ namespace AlteTor.Client.Office
                 return 0;
             else
                 // and sum it
-                return ((Application)rd.Application).WorksheetFunction.Sum(rd);
+                return rd.Application.WorksheetFunction.Sum(rd);
         }
 
         /// <summary>
