@@ -411,7 +411,7 @@ namespace AllaRix
             string ntitle = string.Empty;
             string fname = string.Empty;
             string lname = string.Empty;
-            string prefix = string.Empty;
+            string mnames = string.Empty;
             string suffix = string.Empty;
 
             string[] parts = fullName.Split(' ');
@@ -455,13 +455,13 @@ namespace AllaRix
                 fname = parts[iFirstPart++];
                 for (int k = iFirstPart; k <= iLastPart; k++)
                 {
-                    prefix = prefix + parts[k] + ((k < iLastPart) ? " " : "");
+                    mnames = mnames + parts[k] + ((k < iLastPart) ? " " : "");
 
 
                 }
             }
 
-            string[,] carOut = new string[1, 5] { { ntitle, fname, prefix, lname, suffix } };
+            string[,] carOut = new string[1, 5] { { ntitle, fname, mnames, lname, suffix } };
             return carOut;
         }
 
