@@ -117,8 +117,8 @@ namespace AlteTor.Client.Office
                 {
                     if (r.Value is string)
                     {
-                        string mag = r.Value.ToString();
-                        if (mag.StartsWith("<MapDefinition>")) mapdef = mag;
+                        string text = r.Value.ToString();
+                        if (text.StartsWith("<MapDefinition>")) mapdef = text;
                     }
                 }
             }
@@ -134,8 +134,8 @@ namespace AlteTor.Client.Office
                         {
                             if (r.Value is string)
                             {
-                                string mag = r.Value.ToString();
-                                if (mag.StartsWith("<MapDefinition>")) mapdef = mag;
+                                string text = r.Value.ToString();
+                                if (text.StartsWith("<MapDefinition>")) mapdef = text;
                             }
                         }
                     }
