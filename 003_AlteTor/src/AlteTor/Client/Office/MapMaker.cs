@@ -55,8 +55,8 @@ namespace AlteTor.Client.Office
             image.Save(tempFile);
 
 
-            Microsoft.Office.Interop.Excel._Application excelApp1 = AddinModule.CurrentInstance.ExcelApp;
-            Microsoft.Office.Interop.Excel.Worksheet activeSheet = excelApp1.ActiveSheet as Microsoft.Office.Interop.Excel.Worksheet;
+            Microsoft.Office.Interop.Excel._Application excelApp = AddinModule.CurrentInstance.ExcelApp;
+            Microsoft.Office.Interop.Excel.Worksheet activeSheet = excelApp.ActiveSheet as Microsoft.Office.Interop.Excel.Worksheet;
             
             
             if (activeSheet != null)
