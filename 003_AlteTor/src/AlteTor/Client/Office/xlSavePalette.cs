@@ -74,10 +74,10 @@ namespace AlteTor.Client.Office
                     switch (s.Fill.Type)
                     {
                         case Microsoft.Office.Core.MsoFillType.msoFillPicture:
-                            string toborder = s.Fill.TextureName;
+                            string textureName = s.Fill.TextureName;
 
                             // if the picture is stored in a file by path and name
-                            if (toborder.Contains(@"\"))
+                            if (textureName.Contains(@"\"))
                             {
                                 Bitmap txtImage = Image.FromFile(s.Fill.TextureName) as Bitmap;
                                 wColor = txtImage.GetPixel(0, 0);
