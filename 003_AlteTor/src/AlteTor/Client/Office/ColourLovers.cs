@@ -179,11 +179,11 @@ namespace AlteTor.Client.Office
                     myGraphics.Clear(col);
                     if (thickness != 0)
                     {
-                        var blackBrush = new SolidBrush(Color.White);
+                        var whiteBrush = new SolidBrush(Color.White);
 
                         var r = new System.Drawing.Rectangle(0, 0, 10, 1);
 
-                        myGraphics.FillRectangle(blackBrush, r);
+                        myGraphics.FillRectangle(whiteBrush, r);
                     }
                 }
                 myBitmap.Save(fileName, ImageFormat.Jpeg);
