@@ -327,13 +327,13 @@ namespace AlteTor.Client.Office
             }
             else
             {
-                string[] qq = new string[] { " " };
+                string[] separators = new string[] { " " };
                 if (splitby == "!")
-                    qq = new string[] { splitby };
+                    separators = new string[] { splitby };
                 // RemoveEmptyEntries drops the empty pieces left by repeated spaces, including the
                 // extra spaces that SetSwitches and FieldCode put around parts.
-                string[] xx = str.Split(qq, StringSplitOptions.RemoveEmptyEntries);
-                foreach (string x in xx)
+                string[] pieces = str.Split(separators, StringSplitOptions.RemoveEmptyEntries);
+                foreach (string x in pieces)
                 {
                     if (x == "\u000B" || x == "\n" || x == "\r" || x == "\u000C")
                         continue;
@@ -568,9 +568,9 @@ namespace AlteTor.Client.Office
                 FieldCode += "\u000B" + Switches;
 
             // there may also be stylle switches
-            string z = CustomSwitches();
-            if (z.Length > 0)
-                FieldCode += "\u000B" + z;
+            string customSwitches = CustomSwitches();
+            if (customSwitches.Length > 0)
+                FieldCode += "\u000B" + customSwitches;
 
             return FieldCode;
         }
