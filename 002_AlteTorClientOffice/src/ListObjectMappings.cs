@@ -72,11 +72,11 @@ namespace AlteTor.Client.Office
                 // Matches names whose formula is a structured reference into this table, ignoring
                 // case: with the table Table_Parts, "=Table_Parts[PartName]" yields the column key
                 // "PartName".
-                string foo = "=" + lname + "[";
+                string prefix = "=" + lname + "[";
                 string s = n.RefersTo;
-                if (s.ToLower().StartsWith(foo.ToLower()))
+                if (s.ToLower().StartsWith(prefix.ToLower()))
                 {
-                    string t = s.Substring(foo.Length).Replace("]", "");
+                    string t = s.Substring(prefix.Length).Replace("]", "");
                     ListColumnMapping lcm = this[t];
                     if (lcm != null)
                     {
@@ -139,7 +139,7 @@ namespace AlteTor.Client.Office
                 ListObject.Range.Rows.Insert();
             }
             //  add a name to the index record
-            Workbook li = ListObject.Parent.Parent as Workbook;
+            Workbook wb = ListObject.Parent.Parent as Workbook;
             string lname = ListObject.Name;
 
             string iname = lname;
@@ -150,7 +150,7 @@ namespace AlteTor.Client.Office
 
 
             Range r = ListObject.Range.Cells[1, 1].Offset[-2, 0];
-            li.Names.Add(iname, r);
+            wb.Names.Add(iname, r);
 
             string lookupRange=string.Empty;
             // and add a dropdown at that index record before each used column
@@ -162,7 +162,7 @@ namespace AlteTor.Client.Office
                     // The cell directly above each mapped header is named "Selected" plus the
                     // column name, its spaces made underscores as a name needs.
                     r = lc.Range.Cells[1, 1].Offset[-1, 0];
-                    li.Names.Add("Selected" + lcm.ColumnName.Replace(" ", "_"), r);
+                    wb.Names.Add("Selected" + lcm.ColumnName.Replace(" ", "_"), r);
 
                     // Shows the value at the chosen position of the mapped column, e.g.
                     // =INDEX(PartNameList,PartsIndex).
