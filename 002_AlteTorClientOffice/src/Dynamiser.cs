@@ -35,12 +35,12 @@ namespace AlteTor.Client.Office
         {
             get { return cht; }
             set { cht = value;
-            dynamic parress = cht.Parent;
-            wk = parress as Workbook;
+            dynamic parent = cht.Parent;
+            wk = parent as Workbook;
                 while (wk == null)
                 {
-                    parress = parress.Parent;
-                    wk = parress as Workbook;
+                    parent = parent.Parent;
+                    wk = parent as Workbook;
 
                 }
             
