@@ -40,7 +40,7 @@ namespace AlteTor.Client.Office
             string formula;
             int i;
             int j;
-            string sZ;
+            string order;
 
 
             XlChartType ct = cht.ChartType;
@@ -65,11 +65,11 @@ namespace AlteTor.Client.Office
             SeriesName = formula.Substring(i + 1, j - i - 1);
             formula = formula.Substring(j + 1);
 
-            string z = formula.Substring(0, 1);
+            string firstChar = formula.Substring(0, 1);
 
             // The first character decides where the part ends: just after ")" or "}" for grouped parts,
             // otherwise at the next comma; j holds that end index for the Substring below.
-            switch (z)
+            switch (firstChar)
             {
                 case "(":
                     j = formula.IndexOf(")") + 1;
@@ -117,8 +117,8 @@ namespace AlteTor.Client.Office
             // What remains is the plot order followed by the formula's closing ")", which is cut
             // off before conversion, so "1)" yields 1; a bubble chart's sizes part after a comma
             // is cut off too, so "1,Sheet1!$C$2:$C$5)" yields 1.
-            sZ = formula.Substring(0, formula.Length - 1).Split(',')[0];
-            PlotOrder = Convert.ToInt16(sZ);
+            order = formula.Substring(0, formula.Length - 1).Split(',')[0];
+            PlotOrder = Convert.ToInt16(order);
         }
 
 
