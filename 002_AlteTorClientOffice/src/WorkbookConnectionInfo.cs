@@ -206,8 +206,8 @@ namespace AlteTor.Client.Office
         /// </summary>
         private string modelToCommand(string cmdin)
         {
-            string modelReplaced = cmdin;
-            string cmdout = modelReplaced;
+            string model = cmdin;
+            string cmdout = model;
             int endPos = 0;
             string strout = string.Empty;
             while ((endPos = cmdout.IndexOf("{")) >= 0)
@@ -254,7 +254,7 @@ namespace AlteTor.Client.Office
                 }
             }
 
-            return "/*<model>" + modelReplaced.Replace("\r\n","[0d0a]") + "</model> */" + strout + cmdout;
+            return "/*<model>" + model.Replace("\r\n","[0d0a]") + "</model> */" + strout + cmdout;
         }
     }
 
