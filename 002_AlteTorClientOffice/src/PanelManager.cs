@@ -97,8 +97,8 @@ namespace AlteTor.Client.Office
 
 
             td.PreferredWidth = 0;
-            rs.DistanceLeft = g.CentimetersToPoints((float)1);
-            rs.DistanceRight = g.CentimetersToPoints((float)1);
+            rs.DistanceLeft = g.CentimetersToPoints(1);
+            rs.DistanceRight = g.CentimetersToPoints(1);
 
             return td;
         }
@@ -109,12 +109,12 @@ namespace AlteTor.Client.Office
             // The table starts 1 cm from the page edge and its preferred width is the page width
             // minus 2 cm, so on a 21 cm (about 595 pt) page it is about 539 pt wide, leaving 1 cm
             // on each side.
-            rs.HorizontalPosition = g.CentimetersToPoints((float)1);
+            rs.HorizontalPosition = g.CentimetersToPoints(1);
             rs.RelativeHorizontalPosition = Word.WdRelativeHorizontalPosition.wdRelativeHorizontalPositionPage;
 
 
             // try Page setup, col 0, width etc as ppoint
-            td.PreferredWidth = td.Range.Sections[1].PageSetup.PageWidth - g.CentimetersToPoints((float)2);
+            td.PreferredWidth = td.Range.Sections[1].PageSetup.PageWidth - g.CentimetersToPoints(2);
             rs.DistanceLeft = g.CentimetersToPoints(1);
             rs.DistanceRight = g.CentimetersToPoints(1);
 

@@ -500,7 +500,7 @@ namespace AlteTor.Client.Office
             {
                 // ExcelApp.Range resolves the new defined name to the range it evaluates to, so
                 // the picture is sized to that range and not to the one-cell anchor r.
-                Excel.Range r2 = (Excel.Range)ExcelApp.Range[fxname];
+                Excel.Range r2 = ExcelApp.Range[fxname];
                 FixShapeSize(newFld, r2);
             }
         }
