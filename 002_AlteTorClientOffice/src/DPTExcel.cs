@@ -20,8 +20,7 @@ namespace AlteTor.Client.Office
     {
         public void DPTRefreshAll(Microsoft.Office.Interop.Excel.Workbook wk)
         {
-            WorkbookConnectionInfos wkcsInfo = new WorkbookConnectionInfos(wk);
-            wkcsInfo.RefreshAll();
+            new WorkbookConnectionInfos(wk).RefreshAll();
 
 
         }
@@ -32,8 +31,7 @@ namespace AlteTor.Client.Office
             // there will be a ref to this on the connection sheet, which should be left intact after
             // refreshing
             // saves us a lot of work overriding Excels default behaviour for wby
-            WorkbookConnectionInfo wnkConnInfo = new WorkbookConnectionInfo(xwc);
-            wnkConnInfo.Refresh();
+            new WorkbookConnectionInfo(xwc).Refresh();
         }
     }
 }

@@ -153,11 +153,7 @@ namespace AlteTor.Client.Office
             elFlds = xmlLayout.SelectSingleNode("//layout") as XmlElement;
             elFlds.SetAttribute("name", layoutName);
 
-            var pc = pv.PivotCache();
-
-            var con = pc.WorkbookConnection;
-
-            elFlds.SetAttribute("connection", con.Name);
+            elFlds.SetAttribute("connection", pv.PivotCache().WorkbookConnection.Name);
 
             return xmlLayout;
         }

@@ -78,8 +78,7 @@ namespace AlteTor.Client.Office
                 }
             }
             
-            ExcelWorkbookWrapper workbook = new ExcelWorkbookWrapper(fullname);
-            return workbook;
+            return new ExcelWorkbookWrapper(fullname);
         }
 
         public static ExcelWorkbookWrapper RunningWorkbook(string fullname, ExcelApplication oxa)
@@ -101,8 +100,7 @@ namespace AlteTor.Client.Office
             {
                 try
                 {
-                    ExcelWorkbookWrapper workbook = new ExcelWorkbookWrapper(fullname,oxa);
-                    return workbook;
+                    return new ExcelWorkbookWrapper(fullname,oxa);
                 }
                 catch
                 {
