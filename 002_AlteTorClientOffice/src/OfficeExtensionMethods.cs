@@ -22,7 +22,7 @@ namespace AlteTor.Client.Office
         {
             try
             {
-                object foo = dp[propertyname];
+                object property = dp[propertyname];
                 return true;
             }
             catch
