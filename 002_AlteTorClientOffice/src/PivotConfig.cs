@@ -247,11 +247,6 @@ namespace AlteTor.Client.Office
                 pv.Application.CalculateFullRebuild();
                 this.ApplyCellStyles(pv);
             }
-            catch
-            {
-                // the caller is told the pivot is left half done
-                throw;
-            }
             finally
             {
                 pv.Application.ScreenUpdating = true;
@@ -290,11 +285,6 @@ namespace AlteTor.Client.Office
 
                 this.ApplyCellStyles(pv);
                 pv.Application.CalculateFullRebuild();
-            }
-            catch
-            {
-                // the caller is told the pivot is left half done
-                throw;
             }
             finally
             {

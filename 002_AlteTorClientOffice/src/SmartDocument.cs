@@ -41,37 +41,33 @@ namespace AlteTor.Client.Office
         /// <returns></returns>
         public Document CreateDocument(string templatename, Microsoft.Office.Interop.Word.Application app)
         {
+            // use the word manager to get the app - this may open the process if it is not running
+           WordManager  wm = new WordManager();
+           if (app == null)
+               app = wm.App();
+            // try to create a document from just the document name - it will search the 
+            // templates folder in the local app
+            Document doc = null;
             try
             {
-                // use the word manager to get the app - this may open the process if it is not running
-               WordManager  wm = new WordManager();
-               if (app == null)
-                   app = wm.App();
-                // try to create a document from just the document name - it will search the 
-                // templates folder in the local app
-                Document doc = null;
-                try
-                {
-                    doc = app.Documents.Add(templatename, 
-                        NewTemplate: Type.Missing, DocumentType: Type.Missing, 
-                        Visible: Type.Missing);
-                }
-                catch
-                {
-
-                }
-                if (doc != null) return doc;
-
-                // look thru the template base directory
-                templatename = FindTemplate(templatename);
-                if (templatename != string.Empty)
-                {
-                    Documents docs = app.Documents;
-                    doc = docs.Add(templatename);
-                    return doc;
-                }
+                doc = app.Documents.Add(templatename, 
+                    NewTemplate: Type.Missing, DocumentType: Type.Missing, 
+                    Visible: Type.Missing);
             }
-            catch { throw; }
+            catch
+            {
+
+            }
+            if (doc != null) return doc;
+
+            // look thru the template base directory
+            templatename = FindTemplate(templatename);
+            if (templatename != string.Empty)
+            {
+                Documents docs = app.Documents;
+                doc = docs.Add(templatename);
+                return doc;
+            }
             return null;
         }
 

@@ -32,20 +32,16 @@ namespace AlteTor.Comms {
         private StandardMessage resolveTokens (IDocumentDataSource ds) {
             StandardMessage rtn = new StandardMessage();
             rtn.Body = "Here I am"; 
-            try {
-                StringTokeniser st = StringTokeniser.getTokeniser(TemplateFormat);
-                rtn.Body += "\nMade the tokeniser";
-                st.TokenSet = ds;
-                rtn.Body += "\nset tokeniser data";
-                
-                rtn.Body = st.ReplaceTokens(Body);
-                rtn.Subject = st.ReplaceTokens(Subject);
-                rtn.To = st.ReplaceTokens(To);
-                rtn.Attachments = AttachmentFiles(BaseFolder, AttachmentMask, ds);
-                
-            } catch (Exception) {
-                throw;
-            }
+            StringTokeniser st = StringTokeniser.getTokeniser(TemplateFormat);
+            rtn.Body += "\nMade the tokeniser";
+            st.TokenSet = ds;
+            rtn.Body += "\nset tokeniser data";
+            
+            rtn.Body = st.ReplaceTokens(Body);
+            rtn.Subject = st.ReplaceTokens(Subject);
+            rtn.To = st.ReplaceTokens(To);
+            rtn.Attachments = AttachmentFiles(BaseFolder, AttachmentMask, ds);
+            
             return rtn;
         }
 
